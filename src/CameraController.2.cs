@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// Rotates the planet rather than moving the camera: dragging with the left button spins
+/// PlanetTransform about its own axes.
+/// </summary>
+public class CameraController : MonoBehaviour
+{
+	[SerializeField]
+	private Transform CameraPosition;
+	[SerializeField]
+	private Transform PlanetTransform;
+	[SerializeField]
+	private float CameraMoveTimes = 3.0f;//摄像机拖动速度
+	Vector3 mt;//按下时的位置
+
+	void Update()
+	{
+		MoveCamera();
+	}
+
+	void MoveCamera()
+	{
+        if (PlanetTransform == null)
+			return;
+		//判断当前鼠标是否在UI上
+		if (UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == null)
+		{
+			//手势滑动移动摄像机
+			if (Input.GetMouseButtonDown(0))
+			{
+				//按下时记录位置 
+				mt = Input.mousePosition;
+			}
+			if (Input.GetMouseButton(0))
+			{
+				Vector3 distance = Input.mousePosition - mt;
+				// Rotation grows with distance from the press point, not per-frame movement, so
+				// holding still away from it keeps spinning; vertical drag feeds both x and z.
+				PlanetTransform.transform.Rotate(new Vector3(distance.x, distance.y, distance.y) / CameraMoveTimes * 0.5f);
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LevelSelectPanelController : MonoBehaviour {
+    [SerializeField] private Scrollbar LevelSelectScrollBar;
+
+    void Start() {
+        // Restores the scroll position saved when the main menu was last disabled; 1 is used on
+        // first start.
+        this.LevelSelectScrollBar.value = MainMenuController.LevelSelectScrollPosition;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type for UI highlight markers.
+/// </summary>
+public class UIHighlight : MonoBehaviour
+{
+
+}
