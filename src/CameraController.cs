@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using MathUtil.Interpolation;
+using static MathUtil.Interpolation;
 
 class CameraController : MonoBehaviour
 {

@@ -66,7 +66,7 @@ public class EditedTrainInfoPanelController : MonoBehaviour {
         // Speed is shown truncated to a whole number; the comparison below truncates the same way
         // so the highlight matches what is shown.
         MaxSpeedTextCur.text = ((int)TrainInfoCurrent.MaxSpeed).ToString();
-        if (TrainInfoCurrent.TrainType == Train.Type.Passenger) {
+        if (TrainInfoCurrent.TrainType == Train.Type.Civic) {
             CapacityTextCur.text = TrainInfoCurrent.Capacity.Get(Cargo.Type.Passanger).ToString();
         }
         else if (TrainInfoCurrent.TrainType == Train.Type.Cargo) {
@@ -85,7 +85,7 @@ public class EditedTrainInfoPanelController : MonoBehaviour {
         PoolWeightTextNew.text = TrainInfoNew.PoolWeight.ToString();
         WeightTextNew.text = TrainInfoNew.Weight.ToString();
         MaxSpeedTextNew.text = ((int)TrainInfoNew.MaxSpeed).ToString();
-        if (TrainInfoNew.TrainType == Train.Type.Passenger) {
+        if (TrainInfoNew.TrainType == Train.Type.Civic) {
             CapacityTextNew.text = TrainInfoNew.Capacity.Get(Cargo.Type.Passanger).ToString();
         }
         else if (TrainInfoNew.TrainType == Train.Type.Cargo) {
@@ -99,7 +99,7 @@ public class EditedTrainInfoPanelController : MonoBehaviour {
 
         // Icons are chosen from either train so that a type change still shows a capacity icon;
         // passenger wins if either side is passenger.
-        if (TrainInfoCurrent.TrainType == Train.Type.Passenger || TrainInfoNew.TrainType == Train.Type.Passenger) {
+        if (TrainInfoCurrent.TrainType == Train.Type.Civic || TrainInfoNew.TrainType == Train.Type.Civic) {
             PassengerCapacityImage.SetActive(true);
             CoalCapacityImage.SetActive(false);
             ContainerCapacityImage.SetActive(false);

@@ -78,7 +78,7 @@ class GameModeRelax : GameMode
 
 			CurrentTime += deltaTime;
 
-			if (Station.TrainType == Train.Type.Passenger)
+			if (Station.TrainType == Train.Type.Civic)
 			{
 				UpdateGeneration (Cargo.Type.Passanger, deltaTime);
 			}

@@ -257,7 +257,7 @@ public class HelpButtonManager : MonoBehaviour
         UpdateMakeRoutesShowCondition();
         UpdateTrainEditorShowCondition();
 
-        if (Game.mGameRoot.GetEditMode() != GameRoot.EditMode.None)
+        if (Game.mGameRoot.GetEditMode() != GameRoot.EditMode.InGame)
         {
             return;
         }

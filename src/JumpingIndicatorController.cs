@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathUtil;
+using static MathUtil;
 
 /// <summary>
 /// Marker that bobs and spins above either a fixed point or a followed transform.

@@ -1,4 +1,4 @@
-using GameDesign;
+using static GameDesign;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using MathUtil;
+using static MathUtil;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -49,6 +49,10 @@ public class MusicManager : MonoBehaviour
 
     private void AddClipToVolumeMapIfNotAdded(AudioClip audioClip)
     {
+        if (!ClipVolumeMap.ContainsKey(audioClip))
+        {
+            ClipVolumeMap.Add(audioClip, 1.0f);
+        }
     }
 
     private void InitVolumeMap()

@@ -1253,7 +1253,7 @@ class PathGrid {
                 DebugObject.transform.localScale = new Vector3(1, 20, 1);
             }
             if(HasStation()) {
-                if(GetStation().TrainType == Train.Type.Passenger) {
+                if(GetStation().TrainType == Train.Type.Civic) {
                     DebugObject.transform.localScale = new Vector3(1, 20, 1);
                 } else if(GetStation().TrainType == Train.Type.Cargo) {
                     DebugObject.transform.localScale = new Vector3(3, 20, 3);

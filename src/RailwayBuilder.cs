@@ -275,7 +275,7 @@ class RailwayBuilder
 
             sample = mSamplePool.Acquire(sampleType);
             NewPath.AddLink(new Vector2Int(x, linkSegmentY1), new Vector2Int(x, linkSegmentY2),
-                valid ? NewPathData.Link.LinkType.Valid : NewPathData.Link.LinkType.Invalid, sampleType, PathGrid.Point.Direction.Vertical, PathGrid.Point.Direction.Vertical);
+                valid ? NewPathData.Link.LinkType.Normal : NewPathData.Link.LinkType.Bad, sampleType, PathGrid.Point.Direction.Vertical, PathGrid.Point.Direction.Vertical);
 
             if (valid)
             {
@@ -341,7 +341,7 @@ class RailwayBuilder
 
             sample = mSamplePool.Acquire(sampleType);
             NewPath.AddLink(new Vector2Int(linkx1, y), new Vector2Int(linkx2, y),
-                valid ? NewPathData.Link.LinkType.Valid : NewPathData.Link.LinkType.Invalid, sampleType, PathGrid.Point.Direction.Horizontal, PathGrid.Point.Direction.Horizontal);
+                valid ? NewPathData.Link.LinkType.Normal : NewPathData.Link.LinkType.Bad, sampleType, PathGrid.Point.Direction.Horizontal, PathGrid.Point.Direction.Horizontal);
 
             if (valid)
             {
@@ -490,7 +490,7 @@ class RailwayBuilder
 
         sample = mSamplePool.Acquire(sampleType);
         NewPath.AddLink(new Vector2Int(startX, startY), new Vector2Int(finishX, finishY),
-            valid ? NewPathData.Link.LinkType.Valid : NewPathData.Link.LinkType.Invalid, sampleType, startDirection, finishDirection);
+            valid ? NewPathData.Link.LinkType.Normal : NewPathData.Link.LinkType.Bad, sampleType, startDirection, finishDirection);
 
         if (valid)
         {
@@ -525,15 +525,15 @@ class RailwayBuilder
             int finishX = x2 + x1Sign * 0;
             int finishY = startY + y1Sign * 4;
 
-            RailwaySamplePool.SampleType sampleType = RailwaySamplePool.SampleType.SideV1;
+            RailwaySamplePool.SampleType sampleType = RailwaySamplePool.SampleType.ConnectLR;
             if (y1 < y2 && x1 < x2)
-                sampleType = RailwaySamplePool.SampleType.SideV1;
+                sampleType = RailwaySamplePool.SampleType.ConnectLR;
             if (y1 < y2 && x1 > x2)
-                sampleType = RailwaySamplePool.SampleType.SideV2;
+                sampleType = RailwaySamplePool.SampleType.ConnectRL;
             if (y1 > y2 && x1 > x2)
-                sampleType = RailwaySamplePool.SampleType.SideV1;
+                sampleType = RailwaySamplePool.SampleType.ConnectLR;
             if (y1 > y2 && x1 < x2)
-                sampleType = RailwaySamplePool.SampleType.SideV2;
+                sampleType = RailwaySamplePool.SampleType.ConnectRL;
 
             GameObject sample = null;
             if (!mPathGrid.HasLink(startX, startY, finishX, finishY, sampleType))
@@ -545,7 +545,7 @@ class RailwayBuilder
 
                 sample = mSamplePool.Acquire(sampleType);
                 NewPath.AddLink(new Vector2Int(startX, startY), new Vector2Int(finishX, finishY),
-                    valid ? NewPathData.Link.LinkType.Valid : NewPathData.Link.LinkType.Invalid, sampleType, PathGrid.Point.Direction.Vertical, PathGrid.Point.Direction.Vertical);
+                    valid ? NewPathData.Link.LinkType.Normal : NewPathData.Link.LinkType.Bad, sampleType, PathGrid.Point.Direction.Vertical, PathGrid.Point.Direction.Vertical);
 
                 if (valid)
                 {
@@ -575,15 +575,15 @@ class RailwayBuilder
             int finishX = x1 + + x1Sign * 0 + + 4 * x1Sign;
             int finishY = y2 + y1Sign * 0;
 
-            RailwaySamplePool.SampleType sampleType = RailwaySamplePool.SampleType.SideH1;
+            RailwaySamplePool.SampleType sampleType = RailwaySamplePool.SampleType.ConnectUD;
             if (y1 < y2 && x1 < x2)
-                sampleType = RailwaySamplePool.SampleType.SideH2;
+                sampleType = RailwaySamplePool.SampleType.ConnectDU;
             if (y1 < y2 && x1 > x2)
-                sampleType = RailwaySamplePool.SampleType.SideH1;
+                sampleType = RailwaySamplePool.SampleType.ConnectUD;
             if (y1 > y2 && x1 > x2)
-                sampleType = RailwaySamplePool.SampleType.SideH2;
+                sampleType = RailwaySamplePool.SampleType.ConnectDU;
             if (y1 > y2 && x1 < x2)
-                sampleType = RailwaySamplePool.SampleType.SideH1;
+                sampleType = RailwaySamplePool.SampleType.ConnectUD;
 
             GameObject sample = null;
             if (!mPathGrid.HasLink(startX, startY, finishX, finishY, sampleType))
@@ -595,7 +595,7 @@ class RailwayBuilder
 
                 sample = mSamplePool.Acquire(sampleType);
                 NewPath.AddLink(new Vector2Int(startX, startY), new Vector2Int(finishX, finishY),
-                    valid ? NewPathData.Link.LinkType.Valid : NewPathData.Link.LinkType.Invalid, sampleType, PathGrid.Point.Direction.Horizontal, PathGrid.Point.Direction.Horizontal);
+                    valid ? NewPathData.Link.LinkType.Normal : NewPathData.Link.LinkType.Bad, sampleType, PathGrid.Point.Direction.Horizontal, PathGrid.Point.Direction.Horizontal);
 
                 if (valid)
                 {

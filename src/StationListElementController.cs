@@ -58,7 +58,7 @@ public class StationListElementController : MonoBehaviour, IPointerEnterHandler,
         // cargo texts, so a missing field matters only for the matching station type.
         if (Errors) { return; }
 
-        if (Station.TrainType == Train.Type.Passenger)
+        if (Station.TrainType == Train.Type.Civic)
         {
             if (PassengersCountText == null)
             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathUtil; 
+using static MathUtil; 
 
 /// <summary>
 /// Bobs and spins above the point where the object first woke up.

@@ -285,7 +285,7 @@ class TrainEditorEditModeHandler : EditModeHandler
                                     {
                                           Game.mGameRoot.SetInGameInfoMessage(TextMessages.Info.WrongWagonTypeCivicLocomotiveToCargoTrain.Get());
                                     }
-                                    else if (mWagon.CargoType.TrainType == CargoType.CargoTrainType.Civic)
+                                    else if (mWagon.CargoType.TrainType == Train.Type.Civic)
                                     {
                                           Game.mGameRoot.SetInGameInfoMessage(TextMessages.Info.WrongWagonTypeCivicWagonToCargoTrain.Get());
                                     }
@@ -724,9 +724,9 @@ class TrainEditorEditModeHandler : EditModeHandler
                   // Position 0 on the temporary route, whose origin already carries the
                   // half-length offset.
                   mTrain.GetEditableTrain().SetPosition(0);
-                  for (int wagonIndex = 0; wagonIndex < mTrain.Wagons.Length; ++wagonIndex)
+                  for (int wagonIndex = 0; wagonIndex < mTrain.GetNumLocoWagons(); ++wagonIndex)
                   {
-                        mTrain.Wagons[wagonIndex].mObject.GetComponent<Renderer>().material.color = Color.white;
+                        mTrain.GetWagonAt(wagonIndex).mObject.GetComponent<Renderer>().material.color = Color.white;
                   }
                   mTrain.GetEditableTrain().UpdateWagons();
                   mRouteManager.HideAllRoutes();
@@ -746,9 +746,9 @@ class TrainEditorEditModeHandler : EditModeHandler
                   {
                         trainColor = Color.white;
                   }
-                  for (int wagonIndex = 0; wagonIndex < mTrain.Wagons.Length; ++wagonIndex)
+                  for (int wagonIndex = 0; wagonIndex < mTrain.GetNumLocoWagons(); ++wagonIndex)
                   {
-                        mTrain.Wagons[wagonIndex].mObject.GetComponent<Renderer>().material.color = trainColor;
+                        mTrain.GetWagonAt(wagonIndex).mObject.GetComponent<Renderer>().material.color = trainColor;
                   }
                   mTrain.GetEditableTrain().UpdateWagons();
                   mRouteManager.HideAllRoutes();

@@ -90,7 +90,7 @@ public class TrainListElementController : MonoBehaviour, IPointerDownHandler, IP
 
         // Only the text fields for the train's own type are written, so the other type's fields
         // may be left unassigned on this prefab.
-        if (Train.TrainType == Train.Type.Passenger)
+        if (Train.TrainType == Train.Type.Civic)
         {
             PassengersDeliveredText.text = Train.TrainStatistics.GetCargoDelivered(Cargo.Type.Passanger).ToString();
             PassengersOnBoardText.text = Train.TrainStatistics.GetCurrentCargoAmount(Cargo.Type.Passanger).ToString();

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Rotates the planet rather than moving the camera: dragging with the left button spins
 /// PlanetTransform about its own axes.
 /// </summary>
-public class CameraController : MonoBehaviour
+public class PlanetController : MonoBehaviour
 {
 	[SerializeField]
 	private Transform CameraPosition;
