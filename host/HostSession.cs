@@ -33,6 +33,7 @@ internal class HostSession
             if (type == LogType.Error) Errors.Add(message);
         };
         Engine.LogReceived += LogHandler;
+        Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0));
         Directory.CreateDirectory(dataDir);
         Application.persistentDataPath = dataDir;
         Scenes.RegisterAll();
@@ -95,8 +96,8 @@ internal class HostSession
         catch (Exception e) when (!(e is OutOfMemoryException))
         {
             result = "error: " + (e is TargetInvocationException t ? t.InnerException : e);
-            Errors.Add(result);
         }
+        if (result.StartsWith("error: ")) Errors.Add(result);
         if (Engine.QuitRequested) Quit();
         if (result.Length > 0) Output.WriteLine(result);
         Output.Flush();
@@ -127,6 +128,8 @@ internal class HostSession
             case "click":
                 var button = Find<Button>(a[1]);
                 if (button == null) return "error: no button " + a[1];
+                if (!button.gameObject.activeInHierarchy || !button.enabled) return "button " + a[1] + " is not active";
+                if (!button.interactable) return "button " + a[1] + " is not interactable";
                 button.Press(); Frames(1); return "";
             case "toggle":
                 var toggle = Find<Toggle>(a[1]);
@@ -136,7 +139,7 @@ internal class HostSession
                 var slider = Find<Slider>(a[1]);
                 if (slider == null) return "error: no slider " + a[1];
                 slider.value = Float(a[2]); Frames(1); return "";
-            case "texts": return Texts();
+            case "texts": return Texts(a.Length > 1 ? a[1] : null);
             case "camera":
                 var cam = Camera.main;
                 if (cam == null) return "error: no main camera";
@@ -222,13 +225,13 @@ internal class HostSession
         return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
     }
 
-    /// Every active Text and TextMesh with text, in hierarchy order, as "ObjectName: text".
-    static string Texts()
+    /// Every active Text and TextMesh with text (under the named objects, if given), in hierarchy order, as "ObjectName: text".
+    static string Texts(string under)
     {
         var lines = new List<string>();
         foreach (var go in Engine.AllGameObjects())
         {
-            if (go.transform.parent == null) AddTexts(go.transform, lines);
+            if (under == null ? go.transform.parent == null : go.name == under) AddTexts(go.transform, lines);
         }
         return string.Join(Environment.NewLine, lines);
     }

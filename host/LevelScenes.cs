@@ -72,17 +72,17 @@ internal static class LevelScenes
         for (int i = 0; stations.ContainsKey("GridStationCivic" + i); i++)
         {
             var sign = Go<StationIndicatorCivic>("StationIndicatorCivic" + i);
-            sign.transform.position = offset + stations["GridStationCivic" + i] + new Vector3(0f, 12f, 0f);
-            Set(sign, "PassengerCountMesh", Mesh("PassengerCount", sign.transform));
+            Set(sign, "PassengerCountMesh", Mesh("Civic" + i + "Passengers", sign.transform));
             Objs(sign, sign.transform, "PassengerImage");
+            sign.transform.position = offset + stations["GridStationCivic" + i] + new Vector3(0f, 12f, 0f);
         }
         for (int i = 0; stations.ContainsKey("GridStationCargo" + i); i++)
         {
             var sign = Go<StationIndicatorCargo>("StationIndicatorCargo" + i);
-            sign.transform.position = offset + stations["GridStationCargo" + i] + new Vector3(0f, 12f, 0f);
-            Set(sign, "CoalCountMesh", Mesh("CoalCount", sign.transform), "ContainerCountMesh", Mesh("ContainerCount", sign.transform),
-                "OilCountMesh", Mesh("OilCount", sign.transform));
+            Set(sign, "CoalCountMesh", Mesh("Cargo" + i + "Coal", sign.transform), "ContainerCountMesh", Mesh("Cargo" + i + "Containers", sign.transform),
+                "OilCountMesh", Mesh("Cargo" + i + "Oil", sign.transform));
             Objs(sign, sign.transform, "CoalImage", "ContainerImage", "OilImage");
+            sign.transform.position = offset + stations["GridStationCargo" + i] + new Vector3(0f, 12f, 0f);
         }
     }
 

@@ -102,9 +102,9 @@ internal static class Prefabs
         RoutePreview = Kit.Prefab(Kit.Image("RoutePreview", null).gameObject);
         for (int i = 0; i < RouteViews.Length; i++) RouteViews[i] = Kit.Prefab(Go<LineRenderer>("RouteView" + i).gameObject);
 
-        BuildRailwayVideo = Video("BuildRailwayVideo", "BuildingRailway");
-        MakeRoutesVideo = Video("MakeRoutesVideo", "MakingTrainRoutes");
-        TrainEditorVideo = Video("TrainEditorVideo", "EditingTrains");
+        BuildRailwayVideo = Video("BuildRailwayVideo", "VideoBuildRailway");
+        MakeRoutesVideo = Video("MakeRoutesVideo", "VideoMakeRoutes");
+        TrainEditorVideo = Video("TrainEditorVideo", "VideoTrainEditor");
 
         StationRouteImage = StationRouteImagePrefab("StationRouteImage", null).gameObject;
         Kit.Prefab(StationRouteImage);
@@ -201,7 +201,7 @@ internal static class Prefabs
         Images(c, t, "StationEnabledImage", "StationDisabledImage");
         Texts(c, t, "PassengersCountText", "CoalCountText", "OilCountText", "ContainerCountText");
         Objs(c, t, "StationRouteListViewContent");
-        Set(c, "StationRouteImageInstance", StationRouteImage, "NoRoutesLabel", Label("NoRoutesLabel", t, "RouteListIsEmpty").gameObject);
+        Set(c, "StationRouteImageInstance", StationRouteImage, "NoRoutesLabel", Label("NoRoutesLabel", t, "NoRoutes").gameObject);
         return Kit.Prefab(c.gameObject);
     }
 
