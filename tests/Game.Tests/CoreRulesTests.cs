@@ -10,6 +10,7 @@ public class CoreRulesTests
     [Fact]
     public void GameSpeedStepsBetweenX0AndX8()
     {
+        Game.Paused = false;
         var speed = new Game.GameSpeed();
         Assert.Equal("x1", speed.GetSpeedString());
         while (speed.IncreaseSpeed()) { }
