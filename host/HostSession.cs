@@ -25,6 +25,11 @@ internal class HostSession
     internal HostSession(string dataDir, TextWriter output)
     {
         Output = output;
+        Boot(dataDir);
+    }
+
+    void Boot(string dataDir)
+    {
         Engine.Reset();
         ResetGameStatics();
         if (LogHandler != null) Engine.LogReceived -= LogHandler;
@@ -110,6 +115,7 @@ internal class HostSession
         {
             case "frames": Frames(int.Parse(a[1])); return "";
             case "wait": Frames((int)Math.Ceiling(Float(a[1]) / FrameTime - 0.001f)); return "";
+            case "until": return Until(a[1], a.Length > 2 ? Float(a[2]) : 600);
             case "key down": Input.SetKey(Key(a[2]), true); Frames(1); return "";
             case "key up": Input.SetKey(Key(a[2]), false); Frames(1); return "";
             case "key press": Input.SetKey(Key(a[2]), true); Frames(1); Input.SetKey(Key(a[2]), false); Frames(1); return "";
@@ -117,6 +123,7 @@ internal class HostSession
                 if (Game.mGameRoot == null) return "error: no level is running";
                 return MoveMouse(Camera.main.WorldToScreenPoint(Game.mGameRoot.mRailwayNetwork.GetVector3Coord(int.Parse(a[2]), int.Parse(a[3]))));
             case "mouse world": return MoveMouse(Camera.main.WorldToScreenPoint(new Vector3(Float(a[2]), Float(a[3]), Float(a[4]))));
+            case "mouse train": return MoveMouse(Camera.main.WorldToScreenPoint(TrainsPrint.WagonPosition(int.Parse(a[2]), a.Length > 3 ? int.Parse(a[3]) : -1)));
             case "mouse screen": return MoveMouse(new Vector3(Float(a[2]), Float(a[3]), 0));
             case "mouse down": Input.SetMouseButton(int.Parse(a[2]), true); Frames(1); return "";
             case "mouse up": Input.SetMouseButton(int.Parse(a[2]), false); Frames(1); return "";
@@ -146,8 +153,28 @@ internal class HostSession
                 return "camera: position " + V(cam.transform.position) + " rotation " + V(cam.transform.rotation.eulerAngles);
             case "focus": Engine.SendApplicationFocus(a[1] == "on"); return "";
             case "quit": Quit(); return "";
+            case "trains": return TrainsPrint.Print();
+            case "routes": return RoutesPrint.Print();
+            case "track": return TrackPrint.Print();
+            case "show": return ShowPrint.Print(a[1]);
+            case "restart": Engine.SendApplicationQuit(); Boot(Application.persistentDataPath); return "";
+            case "data":
+                string file = Path.Combine(Application.persistentDataPath, "PlayerData.txt"), set = string.Join(" ", a.Skip(1));
+                if (a.Length == 1) return File.ReadAllText(file).TrimEnd();
+                File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith(set.Split('=')[0] + "=")).Append(set)); return "";
         }
         return "error: unknown command";
+    }
+
+    /// Runs frames until an object of that name is active (a window, a pop-up, a floating text), at most seconds of frame time.
+    string Until(string name, float seconds)
+    {
+        for (int i = 0; i * FrameTime < seconds && !Engine.QuitRequested; i++)
+        {
+            if (Engine.AllGameObjects().Any(go => go.name == name && go.activeInHierarchy)) return "";
+            Engine.RunFrame(FrameTime);
+        }
+        return "no active " + name + " within " + seconds + " s";
     }
 
     static float Float(string s) => float.Parse(s, CultureInfo.InvariantCulture);
@@ -222,6 +249,8 @@ internal class HostSession
         if (type.IsEnum) return Enum.Parse(type, s, true);
         if (type == typeof(string)) return s;
         if (type == typeof(System.Type)) return typeof(GameRoot).Assembly.GetType(s);
+        var named = type.GetField(s, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        if (named != null && named.FieldType == type) return named.GetValue(null);
         return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
     }
 

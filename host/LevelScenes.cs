@@ -54,6 +54,7 @@ internal static class LevelScenes
         Vector2Int cells = Cells[level - 1];
         var water = Box("Water", new Vector3(cells.x * CellSize, 1f, cells.y * CellSize));
         water.transform.position = new Vector3(0f, -2f, 0f);
+        water.GetComponent<Renderer>().material = new Material { name = "Water" };
         water.AddComponent<TextureDynamicOffset>();
         Set(setup.AddComponent<LevelObjectsController>(), "WaterObject", water);
 

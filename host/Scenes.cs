@@ -89,6 +89,9 @@ internal static class Scenes
         Kit.Text("EnglishLanguageLabel", english.transform, "English");
         var german = Kit.Toggle("GermanLanguageToggle", settings.transform, _ => menu.OnSelectGermanLanguageToggle());
         Kit.Text("GermanLanguageLabel", german.transform, "Deutsch");
+        var languageToggles = new[] { russian, english, german };
+        foreach (var t in languageToggles) // one on at a time, as their toggle group keeps them
+            t.onValueChanged.AddPersistentListener(on => { if (on) foreach (var other in languageToggles) if (other != t) other.isOn = false; });
         Loc("CloseSettingsButtonText", Kit.Button("CloseSettingsButton", settings.transform, menu.SettingsButtonPressed).transform, "CloseSettings");
 
         var credits = Kit.Obj("CreditsPanel", canvas, false);
@@ -128,7 +131,7 @@ internal static class Scenes
         Loc("LevelLabel" + level, card.transform, "Level");
         Kit.Text("LevelNumber" + level, card.transform, level.ToString());
 
-        var info = Kit.Obj("InfoPanel" + level, card.transform, false);
+        var info = Kit.Obj("InfoPanel" + level, card.transform); // active: its texts enable; the card hides it in Start
         Kit.Add<Image>(info);
         var description = Loc("Description" + level, info.transform, "CampaignDescriptionLevel" + level);
         var bestTimeLabel = Loc("BestTimeLabel" + level, info.transform, "BestTime");

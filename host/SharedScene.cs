@@ -69,7 +69,7 @@ internal static class SharedScene
         camera.transform.localPosition = new Vector3(0f, 0f, -200f);
         Set(cameraController, "CameraTarget", cameraController.gameObject, "CameraRotation", rotation, "Camera", camera, "mRailwayNetwork", network);
         Set(quality, "PostProcessVolume", Go<PostProcessVolume>("PostProcessVolume"), "PostProcessLayer", camera.gameObject.AddComponent<PostProcessLayer>(),
-            "LowQualityWater", Kit.Material());
+            "LowQualityWater", new Material { name = "LowQualityWater" });
         Set(root, "MainCamera", camera, "CameraController", cameraController, "HighlightBigButtonPrefab", Prefabs.HighlightBigButton);
 
         Go<EventSystem>("EventSystem");
