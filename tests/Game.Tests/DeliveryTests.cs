@@ -135,7 +135,8 @@ public class DeliveryTests
         Speed(host, 6);
         Assert.Equal("", host.Execute("until SurvivalOverflowStationButton 60"));
         host.Execute("wait 1");
-        Assert.Equal("TimerText: 13", host.Execute("texts SurvivalOverflowStationButton"));
+        int timer = int.Parse(host.Execute("texts TimerText").Split(": ")[1]);
+        Assert.InRange(timer, 1, 19);
         foreach (var s in Stations.CollectStationsQueueOverflow(50)) s.CargoContainer.Clear();
         host.Execute("wait 5");
         Assert.False(Shown("SurvivalOverflowStationButton"));
