@@ -226,8 +226,8 @@ public class GameModeInfoPanelController : MonoBehaviour {
     }
 
     void OnDisable() {
-        // ResumeWhenDisabled is never cleared, so after one resume it stays set for later closes.
         if (ResumeWhenDisabled) {
+            ResumeWhenDisabled = false;
             Game.Paused = false;
         }
     }

@@ -142,7 +142,7 @@ internal class GameUtil
         int hours = minutes / 60;
         minutes = minutes % 60;
 
-        return (hours > 0 ? hours + ":" : string.Empty) + minutes +
+        return (hours > 0 ? hours + ":" + (minutes < 10 ? "0" : string.Empty) : string.Empty) + minutes +
             ":" + (seconds < 10 ? "0" : string.Empty) + seconds;
     }
 

@@ -37,7 +37,7 @@ public class PlanetController : MonoBehaviour
 				Vector3 distance = Input.mousePosition - mt;
 				// Rotation grows with distance from the press point, not per-frame movement, so
 				// holding still away from it keeps spinning; vertical drag feeds both x and z.
-				PlanetTransform.transform.Rotate(new Vector3(distance.x, distance.y, distance.y) / CameraMoveTimes * 0.5f);
+				PlanetTransform.transform.Rotate(new Vector3(distance.y, distance.x, distance.y) / CameraMoveTimes * 0.5f);
 			}
 		}
 	}

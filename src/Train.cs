@@ -716,8 +716,7 @@ internal class Train
 
     /// <summary>
     /// Locks route points lying strictly between position and position + distance. With forceLock,
-    /// the points found free are kept locked even if a later one is busy. The loop stops at the
-    /// first busy point, so points after it are never collected.
+    /// the points found free are kept locked even if another one is busy.
     /// </summary>
     private bool TryLock(float position, float distance, bool forceLock)
     {
@@ -725,7 +724,7 @@ internal class Train
         float finish = position + distance;
         bool result = true;
 
-        for (int i = 0; i != mRoute.GetNumPointDistances() && result; i++)
+        for (int i = 0; i != mRoute.GetNumPointDistances(); i++)
         {
             var pointDistance = mRoute.GetPointDistance(i);
             // The interval runs past the end of the looped route. Example: route 1000, start 980,

@@ -1193,7 +1193,6 @@ class TrainManager : MonoBehaviour
             if(train.GetRoute() == route)
             {
                 tempTrains.Add(train);
-                train.Stop();
             }
         }
 

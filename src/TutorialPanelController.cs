@@ -342,6 +342,7 @@ public class TutorialPanelController : MonoBehaviour {
 
     private void OnDisable() {
         if (ResumeWhenDisabled) {
+            ResumeWhenDisabled = false;
             Game.Paused = false;
         }
     }

@@ -115,6 +115,31 @@ public class DeliveryTests
     }
 
     [Fact]
+    public void TrainsOnOneRouteNeverRunIntoEachOther()
+    {
+        var host = Play(1, "Relax");
+        PassengerLoopWithTrain(host);
+        foreach (var cell in new[] { "12 15", "26 15" })
+            Run(host, "key press T", "call LocomotiveBasicButton:LocoWagonButtonController.OnButtonClick", "mouse grid " + cell, "mouse click 0", "key press Escape",
+                "call WagonPassengerButton:LocoWagonButtonController.OnButtonClick", "mouse grid " + cell, "mouse click 0", "key press Escape", "key press Escape");
+        Speed(host, 6);
+        var trains = Game.mTrainManager.Trains.ToList();
+        Assert.Equal(3, trains.Count);
+        var route = trains[0].GetRoute();
+        for (int frame = 0; frame < 1500; frame++)
+        {
+            host.Frames(1);
+            foreach (var a in trains)
+                foreach (var b in trains.Where(b => b != a))
+                {
+                    float pa = a.GetEditableTrain().GetPosition(), pb = b.GetEditableTrain().GetPosition();
+                    Assert.True(route.GetDistanceBetween(pa, pb) >= a.GetTrainLength(), $"frame {frame}: trains at {pa} and {pb}");
+                }
+        }
+        Assert.All(trains, t => Assert.True(t.TrainStatistics.PassedDistance > 1000));
+    }
+
+    [Fact]
     public void IncomeIsTheAmountTimesThePrice()
     {
         Play(1, "Relax");

@@ -92,6 +92,17 @@ public class MenuTests
         Assert.Empty(host.Errors);
     }
 
+    [Fact]
+    public void ABestTimeOfAnHourOrMoreShowsTwoDigitMinutes()
+    {
+        var host = TestHost.Start();
+        host.Execute("data Levels.1.GameModeDefault.BestTime=3725.9");
+        host.Execute("restart");
+        host.Execute("call MainMenuController.CampaignButtonPressed");
+        host.Execute("call LevelButton1:LevelSelectButtonController.OnPointerEnter");
+        Assert.Contains("BestTime1: 1:02:05", host.Execute("texts InfoPanel1"));
+    }
+
     [Theory]
     [InlineData(typeof(GameModeDefault))]
     [InlineData(typeof(GameModeSurvival))]

@@ -86,6 +86,28 @@ public class RouteTests
     }
 
     [Fact]
+    public void DeletingARouteTakesThePassengersOnBoardBackToAStation()
+    {
+        var host = LevelWithLoop();
+        Run(host, "key press R");
+        ClickRoute(host);
+        Run(host, "key press Escape");
+        PlaceTrain(host);
+        Run(host, "wait 2", "click SkipButton");
+        for (int i = 0; i < 6; i++) Run(host, "call GameRoot.OnIncreaseGameSpeedButtonClick");
+        var train = Game.mTrainManager.Trains.Single();
+        var civic = Game.mGameRoot.mRailwayNetwork.mStationManager.CollectStations(Train.Type.Civic);
+        for (int i = 0; i < 3000 && train.Wagons.Sum(w => w.CargoContainer.GetTotalCount()) == 0; i++) host.Frames(1);
+        int onBoard = train.Wagons.Sum(w => w.CargoContainer.GetTotalCount()), waiting = civic.Sum(s => s.CargoContainer.GetTotalCount());
+        Assert.True(onBoard > 0);
+        Run(host, "click DeleteRouteButton", "mouse grid 16 19", "mouse click 0", "key press Escape");
+        Assert.Equal(0, Game.mTrainManager.GetTrainCount());
+        Assert.Equal(waiting + onBoard, civic.Sum(s => s.CargoContainer.GetTotalCount()));
+        Assert.Equal(waiting + onBoard, Game.Statistics.GetCargoAwait(Cargo.Type.Passanger));
+        Assert.Empty(host.Errors);
+    }
+
+    [Fact]
     public void TheRouteListDeleteButtonDeletesItsRoute()
     {
         var host = LevelWithLoop();

@@ -216,6 +216,28 @@ public class SettingsTests
         Assert.Empty(host.Errors);
     }
 
+    /// Both panels paused the running game once (and resumed it on closing); opened again under the pause menu,
+    /// closing them leaves the game paused.
+    [Fact]
+    public void InfoAndTutorialPanelsOpenedUnderThePauseMenuKeepTheGamePaused()
+    {
+        var host = StartLevel(1);
+        host.Execute("key press Escape");
+        host.Execute("wait 2");
+        host.Execute("click SkipButton");
+        host.Execute("click MenuButton");
+        string time = host.Execute("texts CurrentGameTimeText");
+        host.Execute("click GameModeInfoButton");
+        host.Execute("click CloseGameModeInfoButton");
+        Assert.True(Game.Paused);
+        host.Execute("click OpenTutorialButton");
+        host.Execute("click SkipButton");
+        Assert.True(Game.Paused);
+        host.Execute("wait 2");
+        Assert.Equal(time, host.Execute("texts CurrentGameTimeText"));
+        Assert.Empty(host.Errors);
+    }
+
     [Fact]
     public void PopUpsQueueAndShowInTurnAndAClickRunsItsAction()
     {
@@ -288,6 +310,13 @@ public class SettingsTests
         host.Execute("mouse screen 400 300");
         host.Execute("mouse up 0");
         Assert.NotEqual(Quaternion.identity, planet.rotation);
+        // a sideways drag spins the planet about its vertical axis only
+        planet.rotation = Quaternion.identity;
+        host.Execute("mouse down 0");
+        host.Execute("mouse screen 460 300");
+        host.Execute("mouse up 0");
+        Assert.Equal(0f, planet.rotation.eulerAngles.x, 3);
+        Assert.True(planet.rotation.eulerAngles.y > 1f);
         Assert.Empty(host.Errors);
     }
 
