@@ -76,7 +76,7 @@ public class DeliveryTests
         var opened = Assert.Single(closed, s => s.Enabled);
         Run(host, "call PopUpMessagePanelController.OnPointerClick", "wait 2");
         var target = GameObject.Find("CameraTarget").transform.position;
-        Assert.True(Vector2.Distance(new Vector2(target.x, target.z), new Vector2(opened.Position3D.x, opened.Position3D.z)) < 1f);
+        Assert.True((new Vector2(target.x, target.z) - new Vector2(opened.Position3D.x, opened.Position3D.z)).magnitude < 1f);
         var open = Stations.CollectStations(Train.Type.Civic).Where(s => s.Enabled).ToList();
         Assert.Contains(open, s => s.CargoContainer.GetCargoCount(Cargo.Type.Passanger) > 0);
         foreach (var s in open)
