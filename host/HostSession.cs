@@ -47,7 +47,7 @@ internal class HostSession
     }
 
     /// Game state is static, as in a fresh process: the first session records the game's static fields, later ones restore them.
-    static void ResetGameStatics()
+    internal static void ResetGameStatics()
     {
         if (StaticsAtStart == null)
         {

@@ -7,6 +7,13 @@ using UnityEngine;
 /// Test helpers: a fresh data folder, a host session started as the program starts it, and the errors logged.
 internal static class TestHost
 {
+    /// The first call records the game's statics as a fresh process has them, before any test changes them.
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void RecordFreshState()
+    {
+        HostSession.ResetGameStatics();
+    }
+
     internal static string NewDataFolder()
     {
         string dir = Path.Combine(Path.GetTempPath(), "railway-tests", Guid.NewGuid().ToString("N"));
