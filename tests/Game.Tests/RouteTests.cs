@@ -98,9 +98,11 @@ public class RouteTests
         var train = Game.mTrainManager.Trains.Single();
         var civic = Game.mGameRoot.mRailwayNetwork.mStationManager.CollectStations(Train.Type.Civic);
         for (int i = 0; i < 3000 && train.Wagons.Sum(w => w.CargoContainer.GetTotalCount()) == 0; i++) host.Frames(1);
+        // the delete mode pauses the game, so no new passengers appear while the route goes
+        Run(host, "click DeleteRouteButton", "mouse grid 16 19");
         int onBoard = train.Wagons.Sum(w => w.CargoContainer.GetTotalCount()), waiting = civic.Sum(s => s.CargoContainer.GetTotalCount());
         Assert.True(onBoard > 0);
-        Run(host, "click DeleteRouteButton", "mouse grid 16 19", "mouse click 0", "key press Escape");
+        Run(host, "mouse click 0", "key press Escape");
         Assert.Equal(0, Game.mTrainManager.GetTrainCount());
         Assert.Equal(waiting + onBoard, civic.Sum(s => s.CargoContainer.GetTotalCount()));
         Assert.Equal(waiting + onBoard, Game.Statistics.GetCargoAwait(Cargo.Type.Passanger));
