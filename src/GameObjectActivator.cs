@@ -19,7 +19,7 @@ class GameObjectActivator : IGameObjectActivator
 		GameObject = gameObject;
 	}
 
-	protected bool NeedActivateOnUnHide = true;
+	protected bool NeedActivateOnUnHide = false;
 
 	internal override void Hide ()
 	{
@@ -37,7 +37,6 @@ class GameObjectActivator : IGameObjectActivator
 
 	internal override void UnHide ()
 	{
-		// Calling UnHide without a Hide first activates the object, because the flag starts true.
 		if (NeedActivateOnUnHide) GameObject.SetActive (true);
 	}
 }

@@ -167,6 +167,19 @@ public class SettingsTests
     }
 
     [Fact]
+    public void LeavingAnEditModeBeforeTheTutorialStartsKeepsItsButtonHidden()
+    {
+        var host = StartLevel(1);
+        host.Execute("key press Escape");
+        host.Execute("key press B");
+        host.Execute("key press Escape");
+        Assert.DoesNotContain(Engine.AllGameObjects(), g => g.name == "OpenTutorialButton" && g.activeInHierarchy);
+        host.Execute("wait 2");
+        Assert.Contains(Engine.AllGameObjects(), g => g.name == "OpenTutorialButton" && g.activeInHierarchy);
+        Assert.Empty(host.Errors);
+    }
+
+    [Fact]
     public void HelpButtonAppearsAfterIdleTimeAndOpensItsVideo()
     {
         var host = StartLevel(2);
