@@ -183,7 +183,7 @@ class TrainEditorEditModeHandler : EditModeHandler
                                     // The route position is the cursor point, and the wagon is
                                     // offset by half its length so its middle sits under the
                                     // cursor. For a wagon of length 12 at route distance 40, the
-                                    // wagon starts at 28.
+                                    // wagon starts at 34.
                                     mWagon.SetPosition(mRoute, mRoutePosition - (mWagon.mLength / 2));
                                     TryInsertIntoTrain();
                                     mRouteManager.HideAllRoutes();

@@ -100,6 +100,9 @@ public class UpgradeButtonController : MonoBehaviour, IPointerEnterHandler, IPoi
             }
 
             PriceText.text = Upgrade.GetPrice().ToString();
+            PriceText.gameObject.SetActive(true);
+            MoneyImage.gameObject.SetActive(true);
+            UpgradeLockedImage.SetActive(false);
             // Clamped so levels past the last sprite reuse it, e.g. level 5 with 3 sprites shows
             // index 2; an empty array still throws.
             Sprite NextAvailableSprite = UpgradeAvailableSprites[Mathf.Clamp(Upgrade.CurrentUpgradeLevel, 0, UpgradeAvailableSprites.Length - 1)];
@@ -114,8 +117,6 @@ public class UpgradeButtonController : MonoBehaviour, IPointerEnterHandler, IPoi
             {
                 ImageComponent.sprite = UpgradeNotAvailableSprite;
             }
-            // Hides price and money only, never shows them again, so a later available state keeps
-            // them hidden.
             UpgradeBoughtImage.SetActive(false);
             PriceText.gameObject.SetActive(false);
             MoneyImage.gameObject.SetActive(false);

@@ -210,6 +210,26 @@ public class PanelTests
         Assert.Empty(host.Errors);
     }
 
+    /// An upgrade seen locked turns buyable when the victory opens its level: play goes on and its button shows the price.
+    [Fact]
+    public void AnUpgradeUnlockedByAVictoryShowsItsPriceWhenPlayGoesOn()
+    {
+        var host = TestHost.Start();
+        foreach (var l in new[] { "call MainMenuController.CampaignButtonPressed", "click LevelButton3", "key press Escape", "key press U" }) host.Execute(l);
+        Assert.True(Active("UpgradeLockedImage"));
+        host.Execute("click CloseUpgradesButton");
+        var goals = ((GameModeDefault)Game.CurrentGameMode).Parameters;
+        Game.Statistics.AddCargoDelivered(Cargo.Type.Passanger, goals.PassengerCount);
+        Game.Statistics.AddCargoDelivered(Cargo.Type.Oil, goals.TotalCargoCount);
+        host.Execute("frames 2");
+        host.Execute("click ContinuePlayingButton");
+        host.Execute("key press U");
+        Assert.Equal("PriceText: 20000", host.Execute("texts Buy_SimpleLocoUpgradeButton"));
+        var button = Engine.AllGameObjects().Single(go => go.name == "Buy_SimpleLocoUpgradeButton").transform;
+        Assert.False(Enumerable.Range(0, button.childCount).Select(i => button.GetChild(i).gameObject).Single(go => go.name == "UpgradeLockedImage").activeSelf);
+        Assert.Empty(host.Errors);
+    }
+
     [Fact]
     public void SpeedKeysAndButtonsSetTheSpeedAndItsText()
     {
