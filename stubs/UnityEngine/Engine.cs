@@ -21,12 +21,11 @@ namespace UnityEngine
         static bool InFrame, Loading;
         static GameObject MouseDownTarget;
 
-        public static int FrameCount { get; private set; }
+        internal static int FrameCount { get; private set; }
         public static bool QuitRequested { get; internal set; }
         public static event Action<LogType, string> LogReceived;
 
         public static void RegisterScene(string name, Action build) => Scenes[name] = build;
-        public static void ClearScenes() => Scenes.Clear();
 
         public static List<GameObject> AllGameObjects()
         {

@@ -103,7 +103,7 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current => Enabled.Count > 0 ? Enabled[Enabled.Count - 1] : null;
         public GameObject currentSelectedGameObject { get; set; }
-        public bool PointerOverUI { get; set; }
+        internal bool PointerOverUI { get; set; }
 
         public bool IsPointerOverGameObject() => (current ?? this).PointerOverUI;
 

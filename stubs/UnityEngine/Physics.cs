@@ -89,7 +89,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] float m_FieldOfView = 60f;
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
+        internal float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
         public static Camera main
         {
