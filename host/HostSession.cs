@@ -190,7 +190,7 @@ internal class HostSession
         return "";
     }
 
-    /// The live component of that type on the named object (active ones first), or the first active one.
+    /// The component of that type on the named object (live ones first), or the first live one.
     static Component Find(Type type, string objectName)
     {
         Component fallback = null;
@@ -199,11 +199,14 @@ internal class HostSession
             if (objectName != null && go.name != objectName) continue;
             var c = go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
             if (c == null) continue;
-            if (go.activeInHierarchy) return c;
+            if (IsLive(c)) return c;
             if (objectName != null && fallback == null) fallback = c;
         }
         return fallback;
     }
+
+    /// Active in the hierarchy and, for a behaviour, enabled.
+    static bool IsLive(Component c) => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
 
     static T Find<T>(string objectName) where T : Component => (T)Find(typeof(T), objectName);
 
@@ -236,6 +239,7 @@ internal class HostSession
         {
             instance = typeof(Component).IsAssignableFrom(type) ? Find(type, objectName) : null;
             if (instance == null) return "error: no live " + typeName + (objectName != null ? " on " + objectName : "");
+            if (!IsLive((Component)instance)) return typeName + " on " + objectName + " is not live";
         }
         var parameters = method.GetParameters();
         var args = parameters.Length == 0 ? new object[0] : new[] { arg == null ? null : Convert(arg, parameters[0].ParameterType) };

@@ -63,6 +63,9 @@ internal static class Scenes
         Kit.Set(planet, "PlanetTransform", Kit.Obj("PlanetModel", planet.transform).transform);
 
         var canvas = Kit.Obj<Canvas>("Canvas").transform;
+        var randomImage = Kit.Obj<Image>("RandomImage", canvas);
+        Kit.Set(Kit.Add<RandomImageController>(randomImage.gameObject), "Sprites",
+            new[] { Kit.Sprite("RandomImage1", 320, 180), Kit.Sprite("RandomImage2", 256, 256), Kit.Sprite("RandomImage3", 180, 320) });
         var menu = Kit.Obj<MainMenuController>("MainMenu", canvas);
         Loc("CampaignButtonText", Kit.Button("CampaignButton", menu.transform, menu.CampaignButtonPressed).transform, "Campaign");
         Loc("SettingsButtonText", Kit.Button("SettingsButton", menu.transform, menu.SettingsButtonPressed).transform, "Settings");
@@ -89,9 +92,7 @@ internal static class Scenes
         Kit.Text("EnglishLanguageLabel", english.transform, "English");
         var german = Kit.Toggle("GermanLanguageToggle", settings.transform, _ => menu.OnSelectGermanLanguageToggle());
         Kit.Text("GermanLanguageLabel", german.transform, "Deutsch");
-        var languageToggles = new[] { russian, english, german };
-        foreach (var t in languageToggles) // one on at a time, as their toggle group keeps them
-            t.onValueChanged.AddPersistentListener(on => { if (on) foreach (var other in languageToggles) if (other != t) other.isOn = false; });
+        Kit.OneOn(russian, english, german);
         Loc("CloseSettingsButtonText", Kit.Button("CloseSettingsButton", settings.transform, menu.SettingsButtonPressed).transform, "CloseSettings");
 
         var credits = Kit.Obj("CreditsPanel", canvas, false);
@@ -149,13 +150,16 @@ internal static class Scenes
             ("Evacuation", "Evacuation", controller.OnToggleEvacuationGameModeChanged, go => go.AddComponent<GameModeEvacuationButtonController>()),
             ("Relax", "Relaxation", controller.OnToggleRelaxGameModeChanged, go => go.AddComponent<GameModeRelaxButtonController>()),
         };
-        foreach (var mode in modes)
+        var toggles = new Toggle[modes.Length];
+        for (int i = 0; i < modes.Length; i++)
         {
-            var toggle = Kit.Toggle(mode.Name + "Mode" + level, info.transform, _ => mode.Changed(), mode.Name == "Default");
+            var mode = modes[i];
+            var toggle = toggles[i] = Kit.Toggle(mode.Name + "Mode" + level, info.transform, _ => mode.Changed(), mode.Name == "Default");
             Loc(mode.Name + "ModeLabel" + level, toggle.transform, mode.Key);
             Kit.Set(mode.Hover(toggle.gameObject), "LevelSelectButtonController", controller);
             Kit.Set(controller, mode.Name + "ModeToggle", toggle);
         }
+        Kit.OneOn(toggles);
 
         var locked = Kit.Obj("LockedPanel" + level, card.transform, false);
         Kit.Add<Image>(locked);

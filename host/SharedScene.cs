@@ -227,14 +227,16 @@ internal static class SharedScene
         var c = Go<TrainListPanelController>("TrainListPanel", parent, false);
         var t = c.transform;
         Label("TrainsTitle", t, "Trains");
+        Toggle byNumber = Tgl("OrderByNumberToggle", t, c.OnTrainOrderToggleGroupChanged, true, "TrainOrderByNumber"),
+            byIncome = Tgl("OrderByIncomeToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderByIncome"),
+            byTime = Tgl("OrderByTimeToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderByTime"),
+            bySpeed = Tgl("OrderBySpeedToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderBySpeed");
+        Kit.OneOn(byNumber, byIncome, byTime, bySpeed);
         Set(c, "TrainListViewContent", Go("TrainListViewContent", t), "CivicTrainListElementInstance", Prefabs.CivicTrainListElement,
             "CargoTrainListElementInstance", Prefabs.CargoTrainListElement, "NoTrainsLabel", Label("NoTrainsLabel", t, "TrainListIsEmpty"),
             "CivicTrainFilter", Tgl("CivicTrainFilter", t, c.OnCivicTrainFilterToggleChanged, true, "TrainFilterCivic"),
             "CargoTrainFilter", Tgl("CargoTrainFilter", t, c.OnCargoTrainFilterToggleChanged, true, "TrainFilterCargo"),
-            "OrderByNumberToggle", Tgl("OrderByNumberToggle", t, c.OnTrainOrderToggleGroupChanged, true, "TrainOrderByNumber"),
-            "OrderByIncomeToggle", Tgl("OrderByIncomeToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderByIncome"),
-            "OrderByTimeToggle", Tgl("OrderByTimeToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderByTime"),
-            "OrderBySpeedToggle", Tgl("OrderBySpeedToggle", t, c.OnTrainOrderToggleGroupChanged, false, "TrainOrderBySpeed"));
+            "OrderByNumberToggle", byNumber, "OrderByIncomeToggle", byIncome, "OrderByTimeToggle", byTime, "OrderBySpeedToggle", bySpeed);
         return c.gameObject;
     }
 
@@ -243,15 +245,17 @@ internal static class SharedScene
         var c = Go<RouteListPanelController>("RouteListPanel", parent, false);
         var t = c.transform;
         Label("RoutesTitle", t, "Routes");
+        Toggle byNumber = Tgl("RouteOrderByNumberToggle", t, c.OnRouteOrderChanged, true, "RouteOrderByNumber"),
+            byIncome = Tgl("RouteOrderByIncomeToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByIncome"),
+            byTrains = Tgl("RouteOrderByTrainsCountToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByTrainsCount"),
+            byLength = Tgl("RouteOrderByLengthToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByLength");
+        Kit.OneOn(byNumber, byIncome, byTrains, byLength);
         Set(c, "RouteListViewContent", Go("RouteListViewContent", t), "RouteListElementInstance", Prefabs.RouteListElement,
             "NoRoutesLabel", Label("NoRoutesLabel", t, "RouteListIsEmpty"),
             "CivicRouteFilter", Tgl("CivicRouteFilter", t, c.OnRouteFilterChanged, true, "RouteFilterCivic"),
             "CargoRouteFilter", Tgl("CargoRouteFilter", t, c.OnRouteFilterChanged, true, "RouteFilterCargo"),
             "EmptyRouteFilter", Tgl("EmptyRouteFilter", t, c.OnRouteFilterChanged, true, "RouteFilterEmpty"),
-            "OrderByNumberToggle", Tgl("RouteOrderByNumberToggle", t, c.OnRouteOrderChanged, true, "RouteOrderByNumber"),
-            "OrderByIncomeToggle", Tgl("RouteOrderByIncomeToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByIncome"),
-            "OrderByTrainsCountToggle", Tgl("RouteOrderByTrainsCountToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByTrainsCount"),
-            "OrderByLengthToggle", Tgl("RouteOrderByLengthToggle", t, c.OnRouteOrderChanged, false, "RouteOrderByLength"));
+            "OrderByNumberToggle", byNumber, "OrderByIncomeToggle", byIncome, "OrderByTrainsCountToggle", byTrains, "OrderByLengthToggle", byLength);
         return c.gameObject;
     }
 
@@ -260,14 +264,16 @@ internal static class SharedScene
         var c = Go<StationListController>("StationListPanel", parent, false);
         var t = c.transform;
         Label("StationsTitle", t, "Stations");
+        Toggle byNumber = Tgl("StationOrderByNumberToggle", t, c.OnStationOrderToggleGroupChanged, true, "StationOrderByNumber"),
+            byPassengers = Tgl("StationOrderByPassengersToggle", t, c.OnStationOrderToggleGroupChanged, false, "StationOrderByPassengers"),
+            byCargo = Tgl("StationOrderByCargoToggle", t, c.OnStationOrderToggleGroupChanged, false, "StationOrderByCargo");
+        Kit.OneOn(byNumber, byPassengers, byCargo);
         Set(c, "StationListContent", Go("StationListContent", t), "CivicStationListElementInstance", Prefabs.CivicStationListElement,
             "CargoStationListElementInstance", Prefabs.CargoStationListElement, "NoStationsLabel", Label("NoStationsLabel", t, "NoStationsMatchingFilter"),
             "CivicStationFilter", Tgl("CivicStationFilter", t, c.OnCivicStationsFilterChanged, true, "StationFilterCivic"),
             "CargoStationFilter", Tgl("CargoStationFilter", t, c.OnCargoStationsFilterChanged, true, "StationFilterCargo"),
             "OpenedStationFilter", Tgl("OpenedStationFilter", t, c.OnOpenedStationsFilterChanged, true, "StationFilterOpened"),
-            "OrderByNumberToggle", Tgl("StationOrderByNumberToggle", t, c.OnStationOrderToggleGroupChanged, true, "StationOrderByNumber"),
-            "OrderByPassengersToggle", Tgl("StationOrderByPassengersToggle", t, c.OnStationOrderToggleGroupChanged, false, "StationOrderByPassengers"),
-            "OrderByCargoToggle", Tgl("StationOrderByCargoToggle", t, c.OnStationOrderToggleGroupChanged, false, "StationOrderByCargo"));
+            "OrderByNumberToggle", byNumber, "OrderByPassengersToggle", byPassengers, "OrderByCargoToggle", byCargo);
         return c.gameObject;
     }
 

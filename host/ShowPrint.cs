@@ -1,4 +1,4 @@
-// Part of the host, the stand-in for the Unity player and its scenes: the `show Name` command, what one object looks or sounds like (turned, switched off, its material, its music).
+// Part of the host, the stand-in for the Unity player and its scenes: the `show Name` command, what one object looks or sounds like (turned, switched off, its material, its sprite, its music).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -20,8 +20,11 @@ internal static class ShowPrint
             string s = c switch
             {
                 AudioSource a => a.isPlaying ? string.Format(CultureInfo.InvariantCulture, "{0} at {1:F1} s, volume {2:F2}", a.clip.name, a.time, a.volume) : "silent",
+                Toggle toggle => toggle.isOn ? "is on" : "is off",
                 Slider slider => slider.value.ToString(CultureInfo.InvariantCulture),
                 Renderer renderer => "material " + renderer.material.name,
+                Image image => (image.enabled ? "on" : "off") + ", sprite " + (image.sprite == null ? "none" : image.sprite.name) + string.Format(CultureInfo.InvariantCulture,
+                    ", size {0:F0} x {1:F0}", image.rectTransform.sizeDelta.x, image.rectTransform.sizeDelta.y),
                 Behaviour b => b.enabled ? "on" : "off",
                 _ => null,
             };

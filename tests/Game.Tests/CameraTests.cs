@@ -8,7 +8,7 @@ public class CameraTests
     static HostSession Level()
     {
         var host = TestHost.Start();
-        Run(host, "call MainMenuController.CampaignButtonPressed", "toggle RelaxMode1 on", "toggle DefaultMode1 off", "click LevelButton1", "key press Escape");
+        Run(host, "call MainMenuController.CampaignButtonPressed", "toggle RelaxMode1 on", "click LevelButton1", "key press Escape");
         return host;
     }
 

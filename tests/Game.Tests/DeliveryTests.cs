@@ -11,7 +11,6 @@ public class DeliveryTests
     {
         var host = TestHost.Start();
         Run(host, "call MainMenuController.CampaignButtonPressed", $"toggle {mode}Mode{level} on");
-        if (mode != "Default") Run(host, $"toggle DefaultMode{level} off");
         Run(host, $"click LevelButton{level}", "key press Escape");
         if (level == 1 && mode == "Default") Run(host, "wait 2", "click SkipButton");
         return host;

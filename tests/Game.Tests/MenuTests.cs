@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class MenuTests
@@ -70,6 +71,9 @@ public class MenuTests
         string Toggle(string mode)
         {
             host.Execute("toggle " + mode + "Mode2 on");
+            var on = new[] { "Default", "Survival", "Evacuation", "Relax" }
+                .Where(m => Engine.AllGameObjects().Single(go => go.name == m + "Mode2").GetComponent<UnityEngine.UI.Toggle>().isOn);
+            Assert.Equal(new[] { mode }, on);
             return host.Execute("texts InfoPanel2");
         }
         var campaign = host.Execute("texts InfoPanel2");
@@ -90,6 +94,15 @@ public class MenuTests
         Assert.Equal("", host.Execute("click LevelButton4"));
         Assert.Equal(4, LevelLoader.LevelNumber);
         Assert.Empty(host.Errors);
+    }
+
+    [Fact]
+    public void TheMainMenuShowsARandomImageAtItsSpritesSize()
+    {
+        TestHost.Start();
+        var image = Engine.AllGameObjects().Single(go => go.name == "RandomImage").GetComponent<UnityEngine.UI.Image>();
+        Assert.NotNull(image.sprite);
+        Assert.Equal(new Vector2(image.sprite.rect.width, image.sprite.rect.height), image.rectTransform.sizeDelta);
     }
 
     [Fact]

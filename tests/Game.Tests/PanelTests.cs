@@ -10,7 +10,6 @@ public class PanelTests
         var host = TestHost.Start();
         host.Execute("call MainMenuController.CampaignButtonPressed");
         host.Execute($"toggle {mode}Mode{level} on");
-        host.Execute($"toggle DefaultMode{level} off");
         host.Execute("click LevelButton" + level);
         host.Execute("key press Escape");
         return host;
@@ -87,16 +86,16 @@ public class PanelTests
         host.Execute("click TrainListButton");
         var rows = Engine.AllGameObjects().Single(go => go.name == "TrainListViewContent").transform;
         host.Execute("toggle OrderByIncomeToggle on");
-        host.Execute("toggle OrderByNumberToggle off");
         Assert.Same(second, rows.GetChild(0).GetComponent<TrainListElementController>().Train);
         host.Execute("toggle OrderByNumberToggle on");
-        host.Execute("toggle OrderByIncomeToggle off");
         Assert.Equal(0, rows.GetChild(0).GetComponent<TrainListElementController>().Train.Index);
-        host.Execute("toggle CivicTrainFilter off");
-        Assert.Contains("NoTrainsLabel: No trains match the filter", host.Execute("texts TrainListPanel"));
         host.Execute("call CivicTrainListElement(Clone):TrainListElementController.OnPointerDown");
         Assert.NotNull(Game.mGameRoot.CameraController.FollowedTrain);
         host.Execute("call CivicTrainListElement(Clone):TrainListElementController.OnPointerUp");
+        host.Execute("toggle CivicTrainFilter off");
+        Assert.Contains("NoTrainsLabel: No trains match the filter", host.Execute("texts TrainListPanel"));
+        Assert.Contains("is not live", host.Execute("call CivicTrainListElement(Clone):TrainListElementController.OnPointerDown"));
+        Assert.Null(Game.mGameRoot.CameraController.FollowedTrain);
 
         host.Execute("click RouteListButton");
         Assert.False(Active("TrainListPanel"));
@@ -123,7 +122,6 @@ public class PanelTests
         civic[2].CargoContainer.Add(Cargo.Type.Passanger, civic[0], 3);
         host.Execute("toggle CivicStationFilter on");
         host.Execute("toggle StationOrderByPassengersToggle on");
-        host.Execute("toggle StationOrderByNumberToggle off");
         Assert.Same(civic[2], First());
 
         var noRoutes = stations.CollectStationsNoRoutes(Train.Type.Civic);
