@@ -79,7 +79,6 @@ public class CameraTests
         Vector3 left = Target;
         Run(host, "wait 1");
         Assert.Equal(left, Target);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -96,7 +95,6 @@ public class CameraTests
         Assert.Equal(-half * Mathf.Lerp(1, 0.5f, 0.32f / 0.72f), Target.x, 2);
         Run(host, "wheel -1", "wait 1");
         Assert.Equal(-half * 0.5f, Target.x, 2);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -108,6 +106,5 @@ public class CameraTests
         Assert.Equal(distance, Distance);
         Run(host, "call GameRoot.ShowRouteSelectPanel false", "wheel 1", "wait 1");
         Assert.True(Distance < distance - 30);
-        Assert.Empty(host.Errors);
     }
 }

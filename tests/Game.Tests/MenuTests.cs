@@ -23,7 +23,13 @@ public class MenuTests
         Assert.Equal(2f, PlayerData.GetCameraSpeedFactor());
         Assert.True(PlayerData.GetLevelEnabled(6));
         Assert.Contains("CampaignButtonText: Campaign", host.Execute("texts"));
-        Assert.Empty(host.Errors);
+
+        // A line that is no KEY=VALUE is logged and skipped; the rest of the file still loads.
+        File.AppendAllText(Path.Combine(dir, "PlayerData.txt"), "not a key value line\n");
+        host.Execute("restart");
+        Assert.Equal(2f, PlayerData.GetCameraSpeedFactor());
+        Assert.Contains("Bad line 'not a key value line'", Assert.Single(host.Errors));
+        host.Errors.Clear();
     }
 
     [Fact]
@@ -51,7 +57,6 @@ public class MenuTests
         Click("QuitButton");
         host.Execute("click QuitYesButton");
         Assert.True(host.Ended);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -93,7 +98,6 @@ public class MenuTests
 
         Assert.Equal("", host.Execute("click LevelButton4"));
         Assert.Equal(4, LevelLoader.LevelNumber);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -139,7 +143,6 @@ public class MenuTests
             Assert.Equal(opening?.InitialCargoStationCount ?? GameDesign.GameModes.GetStationCount(level, Train.Type.Cargo), Enabled(Train.Type.Cargo));
             host.Execute("call GameRoot.OnQuitToMainMenuButtonClick");
         }
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -165,6 +168,5 @@ public class MenuTests
         host.Execute("restart");
         Assert.Equal(played, PlayerData.GetFloatValueForLevel("PlayedTime", 1, typeof(GameModeDefault)));
         Assert.False(PlayerData.IsFirstTimePlayed(2, typeof(GameModeSurvival)));
-        Assert.Empty(host.Errors);
     }
 }

@@ -48,7 +48,6 @@ public class RailwayTests
         Assert.Equal(GameRoot.EditMode.BuildRailway, Game.mGameRoot.GetEditMode());
         Run(host, "key press Escape");
         Assert.Equal(GameRoot.EditMode.InGame, Game.mGameRoot.GetEditMode());
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -67,7 +66,6 @@ public class RailwayTests
         Assert.False(Link(22, 4, 23, 4));
         Assert.True(Link(21, 4, 22, 4) && Link(23, 4, 24, 4));
         Assert.True(piece == null);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -85,7 +83,6 @@ public class RailwayTests
         Click(host, 22, 15);
         Assert.True(Link(17, 15, 18, 15));
         Assert.Equal(10000 - 180, Game.Statistics.MoneyCount);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]

@@ -45,7 +45,6 @@ public class RouteTests
         Assert.Contains("MessageText: New route created", host.Execute("texts PopUpMessagePanel"));
         Run(host, "mouse click 1");
         Assert.Equal(GameRoot.EditMode.InGame, Game.mGameRoot.GetEditMode());
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -59,7 +58,6 @@ public class RouteTests
         Run(host, "key press Escape");
         Assert.Empty(Game.mGameRoot.mRailwayNetwork.GetUniqueRoutesInCoord(12, 19));
         Assert.Equal(GameRoot.EditMode.InGame, Game.mGameRoot.GetEditMode());
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -82,7 +80,6 @@ public class RouteTests
         Assert.False(Routes.GetStationMap(Train.Type.Civic).HasRoute(civic[0], civic[1]));
         Run(host, "key press Escape", "key press T");
         Assert.Contains("depot train", host.Execute("trains"));
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -106,7 +103,6 @@ public class RouteTests
         Assert.Equal(0, Game.mTrainManager.GetTrainCount());
         Assert.Equal(waiting + onBoard, civic.Sum(s => s.CargoContainer.GetTotalCount()));
         Assert.Equal(waiting + onBoard, Game.Statistics.GetCargoAwait(Cargo.Type.Passanger));
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -119,7 +115,6 @@ public class RouteTests
         Assert.Contains("CivicStationsCountText: 2", host.Execute("texts RouteListPanel"));
         Run(host, "click DeleteRoute");
         Assert.Equal(0, Routes.RouteCount());
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -139,6 +134,5 @@ public class RouteTests
         Run(host, "mouse click 0");
         Assert.Same(second, Routes.GetRoute(0));
         Assert.Equal(1, Routes.RouteCount());
-        Assert.Empty(host.Errors);
     }
 }

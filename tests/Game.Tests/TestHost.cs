@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using UnityEngine;
+using Xunit;
 
-/// Test helpers: a fresh data folder, a host session started as the program starts it, and the errors logged.
+[assembly: TestHost.NoGameErrors]
+
+/// Test helpers: a fresh data folder, a host session started as the program starts it, and no error logged by the end of a test.
 internal static class TestHost
 {
     /// The first call records the game's statics as a fresh process has them, before any test changes them.
@@ -21,25 +23,23 @@ internal static class TestHost
         return dir;
     }
 
+    static readonly List<HostSession> Sessions = new List<HostSession>();
+
     internal static HostSession Start(string dataDir = null)
     {
-        return new HostSession(dataDir ?? NewDataFolder(), TextWriter.Null);
+        var host = new HostSession(dataDir ?? NewDataFolder(), TextWriter.Null);
+        Sessions.Add(host);
+        return host;
     }
 
-    /// PlayerData loads once a process; a new process is what a second start is.
-    internal static void ResetPlayerData()
+    /// Fails a test whose game logged an error or whose command answered one (a test that expects one clears it).
+    internal sealed class NoGameErrorsAttribute : Xunit.Sdk.BeforeAfterTestAttribute
     {
-        typeof(PlayerData).GetField("Loaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        typeof(PlayerData).GetField("Data", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Dictionary<string, string>());
-    }
+        public override void Before(MethodInfo test) => Sessions.Clear();
 
-    internal static List<string> CollectErrors()
-    {
-        var errors = new List<string>();
-        Engine.LogReceived += (type, message) =>
+        public override void After(MethodInfo test)
         {
-            if (type == LogType.Error) errors.Add(message);
-        };
-        return errors;
+            foreach (var host in Sessions) Assert.Empty(host.Errors);
+        }
     }
 }

@@ -65,7 +65,6 @@ public class TrainTests
         Run(host, "click TrainEditorButton", "wait 2");
         Assert.True(train.IsActive());
         Assert.NotEqual(position, train.GetEditableTrain().GetPosition());
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -92,7 +91,6 @@ public class TrainTests
             "key down LeftControl", "click ColorButton5", "mouse train 1", "mouse click 0", "key up LeftControl");
         Assert.Equal(new[] { "TrainColor3", "TrainColor0", "TrainColor0" }, first.Wagons.Select(w => w.mOriginalMaterial.name));
         Assert.All(second.Wagons, w => Assert.Equal("TrainColor5", w.mOriginalMaterial.name));
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -118,7 +116,6 @@ public class TrainTests
         Run(host, "call WagonPassengerButton:LocoWagonButtonController.OnSellButtonClicked");
         Assert.Equal(0, Stock("WagonPassenger"));
         Assert.Equal(money + Mathf.RoundToInt(1000 * sell) + 2 * Mathf.RoundToInt(500 * sell), Money);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -135,18 +132,23 @@ public class TrainTests
         Run(host, "call TrainListElementController.OnSellTrainClicked", "click TrainListButton");
         Assert.Empty(Trains);
         Assert.Equal(money + 750, Money);
-        // The depot train runs again; its statistics panel moves it back, then sells it.
+        // The depot train runs again; a click on it opens its statistics panel, whose camera follow ends when the panel
+        // moves it back, then sells it.
         for (int i = 0; i < 2; i++)
         {
             Run(host, "key press T", "call TrainInDepoListElementController.OnTrainViewInDepoClicked", "mouse grid 26 20", "mouse click 0",
                 "click TrainEditorButton", "wait 1", "mouse train " + first.Index, "mouse click 0");
             Assert.Same(first, Game.mTrainManager.SelectedTrain);
+            Assert.Contains("TrainTypeL: Passenger train", host.Execute("texts TrainStatisticsPanel"));
+            Run(host, "toggle FollowToggle on");
+            Assert.Same(first, Game.mGameRoot.CameraController.FollowedTrain);
             Run(host, i == 0 ? "click MoveToDepoButton" : "click SellTrainButton");
+            Assert.Null(Game.mGameRoot.CameraController.FollowedTrain);
+            Assert.Null(GameObject.Find("TrainStatisticsPanel"));
         }
         Assert.Empty(Trains);
         Assert.Empty(Depot);
         Assert.Equal(money + 1500, Money);
-        Assert.Empty(host.Errors);
     }
 
     [Fact]
@@ -188,6 +190,5 @@ public class TrainTests
         Run(host, Wagon, "mouse grid 30 20", "mouse click 0", "key press Escape", Loco, "mouse grid 22 8", "mouse click 0", "key press Escape");
         Assert.Equal("LocomotiveBasic", Pieces(Assert.Single(Trains)));
         Assert.Equal(400, Money);
-        Assert.Empty(host.Errors);
     }
 }
