@@ -73,7 +73,8 @@ internal static class SharedScene
         Set(root, "MainCamera", camera, "CameraController", cameraController, "HighlightBigButtonPrefab", Prefabs.HighlightBigButton);
 
         Go<EventSystem>("EventSystem");
-        Go<FPSController>("FPSCounter");
+        var fps = Go<FPSController>("FPSCounter");
+        Set(fps, "FpsText", Kit.Text("FpsText", fps.transform));
 
         var canvas = Go<Canvas>("InGameCanvas");
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -263,6 +264,7 @@ internal static class SharedScene
     {
         var c = Go<StationListController>("StationListPanel", parent, false);
         var t = c.transform;
+        t.localPosition = new Vector3(700f, 0f, 0f);
         Label("StationsTitle", t, "Stations");
         Toggle byNumber = Tgl("StationOrderByNumberToggle", t, c.OnStationOrderToggleGroupChanged, true, "StationOrderByNumber"),
             byPassengers = Tgl("StationOrderByPassengersToggle", t, c.OnStationOrderToggleGroupChanged, false, "StationOrderByPassengers"),
@@ -384,7 +386,9 @@ internal static class SharedScene
     static GameObject PopUpMessagePanel(Transform parent)
     {
         var c = Go<PopUpMessagePanelController>("PopUpMessagePanel", parent, false);
-        Set(c, "PanelImage", c.gameObject.AddComponent<Image>(), "InfoImage", Kit.Image("InfoImage", c.transform));
+        var panel = c.gameObject.AddComponent<Image>();
+        panel.color = new Color(0.1f, 0.2f, 0.3f, 0.8f);
+        Set(c, "PanelImage", panel, "InfoImage", Kit.Image("InfoImage", c.transform));
         Texts(c, c.transform, "MessageText");
         return c.gameObject;
     }

@@ -231,14 +231,6 @@ class CameraController : MonoBehaviour
 	{
 		CameraControllerParameters paramComponent = Game.LevelSetup.GetComponent<CameraControllerParameters>();
 
-		// On early return, the behaviours and RotationDestAngles are never created, and Update
-		// then dereferences CurrentBehaviour.
-		if(paramComponent == null)
-		{
-			Debug.LogError("Failed to set level paremeters for camera. No component CameraControllerParameters. Setting default. Level number: " + LevelLoader.LevelNumber);
-			return;
-		}
-
 		RotationDestAngles = new float[RotationNumPartitions];
 		// With 12 partitions, integer division gives 30-degree steps: 0, 30, ..., 330. The step is
 		// truncated when 360 is not a multiple of the partition count.
@@ -249,12 +241,20 @@ class CameraController : MonoBehaviour
 		ZoomingBehaviour = new ZoomBehaviour(this);
 		FollowingBehaviour = new FollowBehaviour(this);
 
-		ControlledBehaviour.CameraSpeedMinHeight = paramComponent.CameraSpeedMinHeight;
-		ControlledBehaviour.CameraSpeedMaxHeight = paramComponent.CameraSpeedMaxHeight;
-		CameraZoomSpeedFactor = paramComponent.CameraZoomSpeedFactor;
-		MinTargetDistance = paramComponent.MinTargetDistance;
-		MaxTargetDistance = paramComponent.MaxTargetDistance;
-		TargetMoveAreaFactorMaxDistance = paramComponent.TargetMoveAreaFactorMaxDistance;
+		// Without the level's parameters the camera keeps its own default values.
+		if(paramComponent == null)
+		{
+			Debug.LogError("Failed to set level paremeters for camera. No component CameraControllerParameters. Setting default. Level number: " + LevelLoader.LevelNumber);
+		}
+		else
+		{
+			ControlledBehaviour.CameraSpeedMinHeight = paramComponent.CameraSpeedMinHeight;
+			ControlledBehaviour.CameraSpeedMaxHeight = paramComponent.CameraSpeedMaxHeight;
+			CameraZoomSpeedFactor = paramComponent.CameraZoomSpeedFactor;
+			MinTargetDistance = paramComponent.MinTargetDistance;
+			MaxTargetDistance = paramComponent.MaxTargetDistance;
+			TargetMoveAreaFactorMaxDistance = paramComponent.TargetMoveAreaFactorMaxDistance;
+		}
 
 		Game.Input.AddHandlerPriority(Game.GameInput.CameraController);
 		CurrentCameraHeightControlPoint = InitialCameraHeightControlPoint;

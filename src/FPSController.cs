@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 public class FPSController : MonoBehaviour
 {
+    [SerializeField]
     private Text FpsText;
     private float TimeValue;
 

@@ -109,6 +109,8 @@ abstract class GameModeBase : GameMode
 	internal override void Reset(GameModeParameters parameters, StationParameters stationParameters)
 	{
 		base.Reset(parameters, stationParameters);
+		CargoGenerators.Clear();
+		CivicStationOpenTimer = CargoStationOpenTimer = CurrentTime = 0;
 
 		this.Parameters = parameters as GameModeBaseParameters;
 

@@ -180,13 +180,15 @@ class GameModeEvacuation : GameMode
 		}
 
 		// The correction starts at a random station and walks round, adding or removing one at a
-		// time and skipping stations with a zero share, including the evacuation station.
+		// time and skipping the evacuation station and, when removing, stations with a zero share.
+		// With no other civic station nothing can be added, and the check below lowers the target.
 		int n = MathUtil.Random.Next(indicators.Length);
+		int evacuationStationIndex = CivicStations.IndexOf(EvacuationStationCivic);
 
-		while (generated != this.Parameters.PassengersToEvacuate)
+		while (generated != this.Parameters.PassengersToEvacuate && CivicStations.Count > 1)
 		{
 			int stationIndex = n % indicators.Length;
-			if (indicators[stationIndex] == 0)
+			if (stationIndex == evacuationStationIndex || (indicators[stationIndex] == 0 && generated > this.Parameters.PassengersToEvacuate))
 			{
 				++n;
 				continue;
@@ -275,6 +277,7 @@ class GameModeEvacuation : GameMode
 		}
 
 		Debug.Log("Evacuation game mode");
+		Generators.Clear();
 		
 		EvacuationStationCivic = CivicStations[GetCivicEvacuationStationIndex()];
 		Game.mGameRoot.CivicEvacuationStationButtonController.Station = EvacuationStationCivic;

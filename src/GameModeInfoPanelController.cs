@@ -82,7 +82,7 @@ public class GameModeInfoPanelController : MonoBehaviour {
 
     private void UpdateOverlayHelpObjects() {
         foreach (GameObject uiElement in UIElementsWithOverlayHelp) {
-            if (OverlayHelpObjectMap.ContainsKey(uiElement)) {
+            if (uiElement != null && OverlayHelpObjectMap.ContainsKey(uiElement)) {
                 OverlayHelpObjectMap[uiElement].SetActive(uiElement.activeSelf);
             }
         }

@@ -161,10 +161,11 @@ class GameModeRelax : GameMode
 
 		Debug.Log ("Relax game mode");
 
+		StationGeneratorDictionary.Clear ();
 		foreach (Station station in CivicStations)
 		{
-			// Add throws if a station is already a key, so this relies on the dictionary being
-			// empty and the station lists holding no duplicates.
+			// Add throws if a station is already a key, so this relies on the station lists
+			// holding no duplicates.
 			StationGeneratorDictionary.Add (station, new Generator (station, this));
 		}
 

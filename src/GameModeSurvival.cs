@@ -93,8 +93,9 @@ class GameModeSurvival : GameModeBase
 
 	internal override void ContinueAfterGameOver ()
 	{
-		// Hiding the button lets the overflow check run again, and a new overflow shows it once
-		// more.
+		// Hiding the button and clearing GameOver let the overflow check run again, and a new
+		// overflow shows it once more.
+		GameOver = false;
 		Game.mGameRoot.SurvivalOverflowStationButtonController.gameObject.SetActive (false);
 	}
 }

@@ -898,7 +898,7 @@ public class GameRoot : MonoBehaviour
     public void OnResumeGameButtonClick()
     {
         mPauseGameMenuPanel.SetActive(false);
-        Cursor.lockState = CursorLockMode.Locked;
+        Cursor.lockState = CursorLockMode.Confined;
         Game.Paused = false;
         UpdateMenuSpeedButtonsInteractable();
     }
@@ -932,7 +932,7 @@ public class GameRoot : MonoBehaviour
     public void OnContinuePlayingAfterGameOverButtonClick()
     {
         Game.Paused = false;
-        Cursor.lockState = CursorLockMode.Locked;
+        Cursor.lockState = CursorLockMode.Confined;
         GameOverPanelController.gameObject.SetActive(false);
         Game.CurrentGameMode.ContinueAfterGameOver();
     }

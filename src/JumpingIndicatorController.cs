@@ -75,9 +75,8 @@ public class JumpingIndicatorController : MonoBehaviour
         }
         else
         {
-            // In fixed-point mode the height is YOffset plus the bounce, with no base height from
-            // HighlightPosition.y; Show set the height from it only until the first update.
-            gameObject.transform.position = new Vector3(HighlightPosition.x, YOffset + Interpolation.SmoothValue(CurrentTime * JumpSpeed) * JumpHeight, HighlightPosition.z);
+            // In fixed-point mode the height is the point's height plus YOffset and the bounce.
+            gameObject.transform.position = new Vector3(HighlightPosition.x, HighlightPosition.y + YOffset + Interpolation.SmoothValue(CurrentTime * JumpSpeed) * JumpHeight, HighlightPosition.z);
         }
 
         gameObject.transform.rotation = Quaternion.Euler(0, CurrentTime * RotationSpeed, 0);

@@ -98,8 +98,8 @@ public class LanguageManager : MonoBehaviour
                 string[] key_value = l.Split('=');
                 if (key_value.Length == 2)
                 {
-                    // A key repeated across assets makes Dictionary.Add throw.
-                    Dictionary.Add(key_value[0], Algorithms.MakeStringMultiLine(key_value[1]));
+                    // A key repeated across assets takes the later value.
+                    Dictionary[key_value[0]] = Algorithms.MakeStringMultiLine(key_value[1]);
                 }
                 else
                 {

@@ -24,7 +24,7 @@ public class PlanetController : MonoBehaviour
         if (PlanetTransform == null)
 			return;
 		//判断当前鼠标是否在UI上
-		if (UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == null)
+		if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
 		{
 			//手势滑动移动摄像机
 			if (Input.GetMouseButtonDown(0))

@@ -29,6 +29,7 @@ internal static class PlayerData
         {
             SetIninitialParameters();
             Save();
+            Loaded = true;
             return;
         }
 

@@ -38,8 +38,8 @@ public class PopUpMessagePanelController : MonoBehaviour, IPointerClickHandler
     // Start is called before the first frame update
     void Start()
     {
-        // Captured before any fade runs, so later alpha changes are applied on top of the editor
-        // colours.
+        // Only the RGB of these bases is used, and ShowNewMessage keeps it when it clears the alpha,
+        // so the fades are applied on top of the editor colours.
         MessageTextColor = MessageText.color;
         PanelColor = PanelImage.color;
     }
@@ -95,9 +95,9 @@ public class PopUpMessagePanelController : MonoBehaviour, IPointerClickHandler
 
     private void SetInitialColors()
     {
-        MessageText.color = GameUtil.ColorTransparent;
+        MessageText.color = GameUtil.ColorRGBA(MessageText.color, 0f);
         InfoImage.color = GameUtil.ColorTransparent;
-        PanelImage.color = GameUtil.ColorTransparent;
+        PanelImage.color = GameUtil.ColorRGBA(PanelImage.color, 0f);
     }
 
     /// <summary>

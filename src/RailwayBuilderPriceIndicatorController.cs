@@ -99,10 +99,11 @@ public class RailwayBuilderPriceIndicatorController : MonoBehaviour
         UpdateBillboard();
     }
 
-    void Start()
+    void Awake()
     {
-        // Clears the text; the colour is set again after, because SetPriceAffordable does nothing
-        // when the state has not changed.
+        // Runs when the indicator is created, before its creator sets the price. Clears the text;
+        // the colour is set again after, because SetPriceAffordable does nothing when the state
+        // has not changed.
         SetValue(0);
         SetPriceAffordable(true);
         PriceText.color = AffordableColor;

@@ -56,6 +56,8 @@ public class RailwayNetwork : MonoBehaviour
     {
         mSamplePool = samplePool;
         mRouteManager = routeManager;
+        mRailwayBuilder = null;
+        mRouteBuilder = null;
 
         Offset = OffsetArray[LevelLoader.CurrentLevelData.Index];
         LevelSize = new Vector3(Mathf.Abs(Offset.x)*2, 0, Mathf.Abs(Offset.z)*2);

@@ -306,7 +306,7 @@ internal class Route : IRoute
             foreach (Route route in anotherRoutes)
             {
                 // The last point of each other route is left out of the count.
-                for (int i = 0; i != route.mPoints.Count - 1; ++i)
+                for (int i = 0; i < route.mPoints.Count - 1; ++i)
                 {
                     PathGrid.Point point = route.mPoints[i];
                     if (!pointCount.ContainsKey(point))
@@ -494,6 +494,7 @@ internal class Route : IRoute
     {
         // The last point is skipped; it matches the first point of a loop, and mPointDistances has
         // no entry for it.
+        mStationPointIndices.Clear();
         for (int i = 0; i < mPoints.Count - 1; ++i)
         {
             PathGrid.Point point = mPoints[i];
@@ -587,7 +588,8 @@ internal class Route : IRoute
         }
 
         splineOffset = nearestRoutePosition;
-        positionOnSpline = Spline.GetPosition(splineOffset);
+        splinePosition = Spline.GetPosition(splineOffset);
+        positionOnSpline = new Vector3(splinePosition.x, 0, splinePosition.y);
         return minPointDistance;
     }
 

@@ -338,7 +338,7 @@ class RouteBuilder
 
                 foreach (PathGrid.Point.Neighbour neighbour in currPoint.Neighbours)
                 {
-                    if (neighbour.point.PathDistance == currPoint.PathDistance - 1)
+                    if (neighbour.point.PathDistance == currPoint.PathDistance - 1 && neighbour.point.CanAddRoute(currPoint))
                     {
                         currPoint = neighbour.point;
                         break;

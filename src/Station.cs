@@ -23,14 +23,7 @@ class Station
 
             // Enabling restores point markers only if they were last requested visible. Disabling
             // hides them but keeps that request.
-            if (mEnabled && PointIndicatorVisible)
-            {
-                SetPointInidcatorVisible(true);
-            }
-            else
-            {
-                SetPointInidcatorVisible(false);
-            }
+            SetPointInidcatorVisible(PointIndicatorVisible);
         }
     }
     internal Train.Type TrainType { get; private set; }

@@ -46,10 +46,7 @@ public class StationListController : MonoBehaviour
         }
         foreach (var station in cargoStations)
         {
-            // Cargo rows are parented after they are instantiated, unlike civic rows, which are
-            // instantiated directly under the content.
-            var stationObj = Instantiate(CargoStationListElementInstance);
-            stationObj.transform.SetParent(StationListContent.transform);
+            var stationObj = Instantiate(CargoStationListElementInstance, StationListContent.transform);
             var stationListController = stationObj.GetComponent<StationListElementController>();
             stationListController.Station = station;
             StationControllerDictionary.Add(station, stationListController);

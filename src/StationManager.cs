@@ -27,6 +27,8 @@ internal class StationManager
         GameObject stationPointIndicatorPrefab, GameObject stationIndicatorPrefab)
     {
         mPathGrid = pathGrid;
+        mStations.Clear();
+        StationCargoIndicatorObjects.Clear();
         // Civic stations are parsed first, so they take the lower station indices and sit ahead of
         // cargo stations in the list.
         ParseStations("GridStationCivic", pointData, Train.Type.Civic);

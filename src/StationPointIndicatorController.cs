@@ -40,8 +40,8 @@ public class StationPointIndicatorController : MonoBehaviour
 
     void UpdateTransform()
     {
-        // The height is YOffset plus the bounce only; OriginalPosition.y is not used.
-        gameObject.transform.position = new Vector3(OriginalPosition.x, YOffset + Interpolation.SmoothValue(CurrentTime * JumpSpeed) * JumpHeight, OriginalPosition.z);
+        // The height is the start height plus YOffset and the bounce.
+        gameObject.transform.position = new Vector3(OriginalPosition.x, OriginalPosition.y + YOffset + Interpolation.SmoothValue(CurrentTime * JumpSpeed) * JumpHeight, OriginalPosition.z);
         gameObject.transform.rotation = Quaternion.Euler(0, CurrentTime * RotationSpeed, 0);
     }
 }

@@ -56,7 +56,7 @@ internal class StraightRoute : IRoute
 
     internal override Vector3 GetStartPosition()
     {
-        return Vector3.zero;
+        return new Vector3(mOrigin.x, 0, mOrigin.y);
     }
 
     /// <summary>

@@ -52,8 +52,7 @@ class CargoAmount
    
 
     /// <summary>
-    /// Arrays are compared slot by slot, but GetHashCode stays reference based, so equal amounts
-    /// can hash differently in a dictionary.
+    /// Arrays are compared slot by slot, and GetHashCode is built from the same slots.
     /// </summary>
     public override bool Equals(object obj)
     {
@@ -76,6 +75,11 @@ class CargoAmount
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        int hash = 0;
+        foreach (int amount in AmountArray)
+        {
+            hash = hash * 31 + amount;
+        }
+        return hash;
     }
 }

@@ -238,10 +238,10 @@ class TrainEditorEditModeHandler : EditModeHandler
                               {
                                     insertIntoTrain = train;
                                     checkResult = tempCheckResult2;
-                                    // One unit more than the wagon length is remembered, so the
-                                    // later shift in TryInsertIntoTrain moves the train one unit
-                                    // further than the trial shift did.
-                                    extraPositionChange = mWagon.mLength + 1;
+                                    // The wagon length is remembered, so the later shift in
+                                    // TryInsertIntoTrain moves the train as far as the trial shift
+                                    // did.
+                                    extraPositionChange = mWagon.mLength;
                                     train.GetEditableTrain().SetPosition(originalPosition);
                                     break;
                               }
@@ -1299,7 +1299,7 @@ class TrainEditorEditModeHandler : EditModeHandler
 
       internal void HandleAddWagon(int index)
       {
-            ((PlaceWagonEditModeHandler)mEditModes[PLACE_WAGON_MODE]).WagonPrefab = mTrainManager.GetLocomotiveInstance(index);
+            ((PlaceWagonEditModeHandler)mEditModes[PLACE_WAGON_MODE]).WagonPrefab = mTrainManager.GetWagonInstance(index);
             ChangeEditMode(PLACE_WAGON_MODE);
       }
       internal void HandleAddWagon(GameObject wagonInstance)

@@ -18,7 +18,14 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>();
         static readonly bool[] Buttons = new bool[3], ButtonsDown = new bool[3], ButtonsUp = new bool[3];
 
-        public static Vector3 mousePosition { get; private set; }
+        static Vector3 s_MousePosition;
+
+        // A locked cursor stays at the centre of the view.
+        public static Vector3 mousePosition
+        {
+            get => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f) : s_MousePosition;
+            private set => s_MousePosition = value;
+        }
         public static Vector2 mouseScrollDelta { get; private set; }
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);

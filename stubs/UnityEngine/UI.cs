@@ -73,9 +73,10 @@ namespace UnityEngine.UI
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
 
-        // What a click does: the listeners run if the button is active, enabled and interactable.
+        // What a click does: the event system selects the button, and the listeners run if it is active, enabled and interactable.
         public void Press()
         {
+            if (EventSystem.current != null) EventSystem.current.currentSelectedGameObject = gameObject;
             if (ActiveAndEnabled && interactable) m_OnClick.Invoke();
         }
     }

@@ -192,6 +192,12 @@ public class DeliveryTests
         Assert.Equal("GameResultText: Game over", host.Execute("texts GameResultText"));
         Assert.True(Stations.StationCountQueueOverflow(50) > 0);
         Assert.Equal(Game.GameTime, PlayerData.GetBestTime(1, typeof(GameModeSurvival)), 0.5f);
+        // play goes on after the window, and the still full station ends the game again
+        float first = Game.GameTime;
+        Run(host, "click ContinuePlayingButton");
+        Assert.Equal("", host.Execute("until GameOverPanel 60"));
+        Assert.True(Game.GameTime > first + 20);
+        Assert.Equal(Game.GameTime, PlayerData.GetBestTime(1, typeof(GameModeSurvival)), 0.5f);
     }
 
     [Fact]
@@ -210,6 +216,22 @@ public class DeliveryTests
         Assert.Equal(passengers, PlayerData.GetIntValueForLevel(GameModeEvacuation.PassengersEvacuated, 1, typeof(GameModeEvacuation)));
         Run(host, "click GameOverQuitToMenuButton", "frames 2");
         Assert.Equal(40, GameDesign.GetDeliveredPrice(Cargo.Type.Coal));
+    }
+
+    [Fact]
+    public void EvacuationSharesEvenFewerPassengersThanStationsAmongTheOthers()
+    {
+        var host = Play(1, "Evacuation");
+        var mode = (GameModeEvacuation)Game.CurrentGameMode;
+        var p = mode.Parameters;
+        // one passenger over two stations: both shares truncate to zero before the correction
+        var few = new GameModeEvacuation.GameModeEvacuationParameters(p.InitialMoneyCount, p.CargoAppearIntervalMin, p.CargoAppearIntervalMax,
+            p.PossibleCivicEvacuationStations, p.PossibleCargoEvacuationStations, p.MaxEvacuationTimeMinutes, 1, p.CargoToEvacuate);
+        Assert.True(System.Threading.Tasks.Task.Run(() => mode.Reset(few, mode.StationParameters)).Wait(5000));
+        Assert.Equal(1, few.PassengersToEvacuate);
+        // the station left with no passenger starts its generator with none, which the statistics log
+        Assert.All(host.Errors, e => Assert.StartsWith("Bad amount value", e));
+        host.Errors.Clear();
     }
 
     [Fact]

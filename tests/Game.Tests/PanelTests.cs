@@ -93,6 +93,8 @@ public class PanelTests
         Station First() => Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<StationListElementController>())
             .First(c => c.gameObject.activeSelf).Station;
         Assert.Equal(0, First().Index);
+        // cargo rows sit in the list as the civic ones do
+        Assert.All(Enumerable.Range(0, content.childCount), i => Assert.Equal(content.GetChild(0).localPosition, content.GetChild(i).localPosition));
         host.Execute("toggle CivicStationFilter off");
         Assert.Equal(Train.Type.Cargo, First().TrainType);
         host.Execute("click CargoStationListElement(Clone)");
@@ -284,6 +286,12 @@ public class PanelTests
         Assert.Same(root, Game.mGameRoot);
         host.Execute("click ResumeButton");
         Assert.False(Game.Paused || Active("PauseGameMenuPanel"));
+        // the cursor is free again: clicks on the map build where the mouse points
+        host.Execute("key press B");
+        Click(host, 4, 10);
+        Click(host, 14, 10);
+        Assert.True(root.mRailwayNetwork.mPathGrid.HasLink(4, 10, 5, 10));
+        host.Execute("key press B");
 
         host.Execute("key press B");
         host.Execute("focus off");

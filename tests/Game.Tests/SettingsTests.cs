@@ -252,6 +252,7 @@ public class SettingsTests
         Assert.Contains(TextMessages.PopUp.NewCivicStationOpened.Get(), host.Execute("texts PopUpMessagePanel"));
         string camera = host.Execute("camera");
         host.Execute("wait 2");
+        Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 1f), GameObject.Find("PopUpMessagePanel").GetComponent<UnityEngine.UI.Image>().color);
         Assert.Contains(TextMessages.PopUp.NewCivicStationOpened.Get(), host.Execute("texts PopUpMessagePanel"));
         host.Execute("call PopUpMessagePanelController.OnPointerClick");
         host.Execute("wait 2");
@@ -304,6 +305,8 @@ public class SettingsTests
     {
         var host = TestHost.Start();
         var planet = GameObject.Find("PlanetModel").transform;
+        // a button clicked before the drag does not hold the planet
+        host.Execute("click CreditsButton");
         host.Execute("mouse screen 400 300");
         host.Execute("mouse screen 460 320");
         Assert.Equal(Quaternion.identity, planet.rotation);
