@@ -231,6 +231,12 @@ class CameraController : MonoBehaviour
 	{
 		CameraControllerParameters paramComponent = Game.LevelSetup.GetComponent<CameraControllerParameters>();
 
+		// Without the level's parameters the camera is still set up, with its own default values.
+		if(paramComponent == null)
+		{
+			Debug.LogError("Failed to set level paremeters for camera. No component CameraControllerParameters. Setting default. Level number: " + LevelLoader.LevelNumber);
+		}
+
 		RotationDestAngles = new float[RotationNumPartitions];
 		// With 12 partitions, integer division gives 30-degree steps: 0, 30, ..., 330. The step is
 		// truncated when 360 is not a multiple of the partition count.
@@ -241,12 +247,7 @@ class CameraController : MonoBehaviour
 		ZoomingBehaviour = new ZoomBehaviour(this);
 		FollowingBehaviour = new FollowBehaviour(this);
 
-		// Without the level's parameters the camera keeps its own default values.
-		if(paramComponent == null)
-		{
-			Debug.LogError("Failed to set level paremeters for camera. No component CameraControllerParameters. Setting default. Level number: " + LevelLoader.LevelNumber);
-		}
-		else
+		if(paramComponent != null)
 		{
 			ControlledBehaviour.CameraSpeedMinHeight = paramComponent.CameraSpeedMinHeight;
 			ControlledBehaviour.CameraSpeedMaxHeight = paramComponent.CameraSpeedMaxHeight;

@@ -23,7 +23,14 @@ class Station
 
             // Enabling restores point markers only if they were last requested visible. Disabling
             // hides them but keeps that request.
-            SetPointInidcatorVisible(PointIndicatorVisible);
+            if (mEnabled && PointIndicatorVisible)
+            {
+                SetPointInidcatorVisible(true);
+            }
+            else
+            {
+                SetPointInidcatorVisible(PointIndicatorVisible);
+            }
         }
     }
     internal Train.Type TrainType { get; private set; }

@@ -65,6 +65,7 @@ public class PanelTests
         second.TrainStatistics.TotalIncome = 500;
         host.Execute("click TrainListButton");
         var rows = Engine.AllGameObjects().Single(go => go.name == "TrainListViewContent").transform;
+        Assert.Contains("PassengersCapacityText: 4", host.Execute("texts TrainListViewContent"));
         host.Execute("toggle OrderByIncomeToggle on");
         Assert.Same(second, rows.GetChild(0).GetComponent<TrainListElementController>().Train);
         host.Execute("toggle OrderByNumberToggle on");
@@ -105,6 +106,7 @@ public class PanelTests
         host.Execute("toggle CivicStationFilter on");
         host.Execute("toggle StationOrderByPassengersToggle on");
         Assert.Same(civic[2], First());
+        Assert.Contains("PassengersCountText: " + civic[2].CargoContainer.GetCargoCount(Cargo.Type.Passanger), host.Execute("texts StationListContent"));
 
         var noRoutes = stations.CollectStationsNoRoutes(Train.Type.Civic);
         Assert.Equal(2, noRoutes.Count);
