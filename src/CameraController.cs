@@ -88,9 +88,7 @@ class CameraController : MonoBehaviour
 	float AccelerationDistance()
 	{
 		float accelerationTime = MaxCameraRotationSpeed / CameraRotationAcceleration;
-		float delta = CameraRotationAcceleration * accelerationTime * accelerationTime / 2;
-
-		return delta;
+		return CameraRotationAcceleration * accelerationTime * accelerationTime / 2;
 	}
 	
 	/// <summary>
@@ -99,10 +97,10 @@ class CameraController : MonoBehaviour
 	/// </summary>
 	float AngleDistance(float angle1, float angle2)
 	{
-		float num1 = Mathf.Min(angle1, angle2);
-		float num2 = Mathf.Max(angle1, angle2);
-		float distance1 = num2 - num1;
-		float distance2 = 360 - num2 + num1;
+		float minAngle = Mathf.Min(angle1, angle2);
+		float maxAngle = Mathf.Max(angle1, angle2);
+		float distance1 = maxAngle - minAngle;
+		float distance2 = 360 - maxAngle + minAngle;
 
 		return Mathf.Min(distance1, distance2);
 	}
@@ -441,28 +439,28 @@ class CameraController : MonoBehaviour
 
 	/// <summary>
 	/// Projects the four screen corners onto the y = 0 ground plane. If a ray misses the plane,
-	/// point is 0 and the corner falls back to the ray origin.
+	/// distance is 0 and the corner falls back to the ray origin.
 	/// </summary>
 	void UpdateCornerPoints()
 	{
 		Ray ray;
-		float point;
+		float distance;
 
 		ray = Camera.ScreenPointToRay(new Vector3(0, 0, 0));
-		ZeroPlane.Raycast(ray, out point);
-		CornerCoords3[0] = ray.origin + ray.direction * point;
+		ZeroPlane.Raycast(ray, out distance);
+		CornerCoords3[0] = ray.origin + ray.direction * distance;
 
 		ray = Camera.ScreenPointToRay(new Vector3(Camera.pixelWidth, 0, 0));
-		ZeroPlane.Raycast(ray, out point);
-		CornerCoords3[1] = ray.origin + ray.direction * point;
+		ZeroPlane.Raycast(ray, out distance);
+		CornerCoords3[1] = ray.origin + ray.direction * distance;
 
 		ray = Camera.ScreenPointToRay(new Vector3(0, Camera.pixelHeight, 0));
-		ZeroPlane.Raycast(ray, out point);
-		CornerCoords3[2] = ray.origin + ray.direction * point;
+		ZeroPlane.Raycast(ray, out distance);
+		CornerCoords3[2] = ray.origin + ray.direction * distance;
 
 		ray = Camera.ScreenPointToRay(new Vector3(Camera.pixelWidth, Camera.pixelHeight, 0));
-		ZeroPlane.Raycast(ray, out point);
-		CornerCoords3[3] = ray.origin + ray.direction * point;
+		ZeroPlane.Raycast(ray, out distance);
+		CornerCoords3[3] = ray.origin + ray.direction * distance;
 	}
 
 	/// <summary>
@@ -736,19 +734,19 @@ class CameraController : MonoBehaviour
 					}
 				}
 
-				int delta;
+				int newControlPoint;
 
 				// Scroll up (positive) moves to a lower control point, which means closer.
 				if (Controller.ZoomViewDelta == 0)
-					delta = Controller.CurrentCameraHeightControlPoint - Mathf.RoundToInt(Input.mouseScrollDelta.y);
+					newControlPoint = Controller.CurrentCameraHeightControlPoint - Mathf.RoundToInt(Input.mouseScrollDelta.y);
 				else
-					delta = Controller.CurrentCameraHeightControlPoint - Controller.ZoomViewDelta;
+					newControlPoint = Controller.CurrentCameraHeightControlPoint - Controller.ZoomViewDelta;
 
-				delta = Mathf.Clamp(delta, 0, Controller.CameraHeightControlPoints.Length - 1);
+				newControlPoint = Mathf.Clamp(newControlPoint, 0, Controller.CameraHeightControlPoints.Length - 1);
 
-				if (delta != Controller.CurrentCameraHeightControlPoint)
+				if (newControlPoint != Controller.CurrentCameraHeightControlPoint)
 				{
-					Controller.CurrentCameraHeightControlPoint = delta;
+					Controller.CurrentCameraHeightControlPoint = newControlPoint;
 					// Time scales with the distance to travel at CameraMaxSpeed but is never
 					// shorter than the minimum. Example: from 0.28 to 0.6 over a 200 range is 64
 					// units, 0.64 s, so 0.8 s is used.
@@ -815,14 +813,14 @@ class CameraController : MonoBehaviour
 			Ray inputRay = Controller.Camera.ScreenPointToRay(Input.mousePosition);
 			inputRay.origin = inputRay.origin - inputRay.direction * 1000;
 			
-			float point;
-			if(plane.Raycast(inputRay, out point))
+			float distance;
+			if(plane.Raycast(inputRay, out distance))
 			{
-				Ray mouseRay = new Ray(inputRay.GetPoint(point) + cameraDirection * 1000, Controller.Camera.transform.TransformDirection(Vector3.forward));
+				Ray mouseRay = new Ray(inputRay.GetPoint(distance) + cameraDirection * 1000, Controller.Camera.transform.TransformDirection(Vector3.forward));
 				
-				if(new Plane(Vector3.up, Vector3.zero).Raycast(mouseRay, out point))
+				if(new Plane(Vector3.up, Vector3.zero).Raycast(mouseRay, out distance))
 				{
-					newPosition = mouseRay.GetPoint(point);
+					newPosition = mouseRay.GetPoint(distance);
 					return true;
 				}
 			}
@@ -996,20 +994,20 @@ class CameraController : MonoBehaviour
 
 			if (Controller.ZoomViewDelta != 0 || (!EventSystem.current.IsPointerOverGameObject() && Input.mouseScrollDelta != Vector2.zero))
 			{
-				int delta;
+				int newControlPoint;
 
 				if (Controller.ZoomViewDelta == 0)
-					delta = Controller.CurrentCameraHeightControlPoint - Mathf.RoundToInt(Input.mouseScrollDelta.y);
+					newControlPoint = Controller.CurrentCameraHeightControlPoint - Mathf.RoundToInt(Input.mouseScrollDelta.y);
 				else
-					delta = Controller.CurrentCameraHeightControlPoint - Controller.ZoomViewDelta;
+					newControlPoint = Controller.CurrentCameraHeightControlPoint - Controller.ZoomViewDelta;
 
 				// While following, zoom is capped at the follow-max control point so the target
 				// clamp stays at the full level bounds.
-				delta = Mathf.Clamp(delta, 0, Controller.FollowTrainMaxHeightControlPoint);
+				newControlPoint = Mathf.Clamp(newControlPoint, 0, Controller.FollowTrainMaxHeightControlPoint);
 
-				if (delta != Controller.CurrentCameraHeightControlPoint)
+				if (newControlPoint != Controller.CurrentCameraHeightControlPoint)
 				{
-					Controller.CurrentCameraHeightControlPoint = delta;
+					Controller.CurrentCameraHeightControlPoint = newControlPoint;
 					float targetDistance = Mathf.Abs(mTargetDistanceFactorInterpolator.Value - Controller.CameraHeightControlPoints[Controller.CurrentCameraHeightControlPoint]) * (Controller.MaxTargetDistance - Controller.MinTargetDistance);
 					float interpolationTime = Mathf.Max(Controller.CameraHeightMinInterpolationTime, targetDistance / Controller.CameraMaxSpeed);
 

@@ -108,14 +108,14 @@ internal class Game
                 gameMode.enabled = false;
             }
 
-            var gui = LevelSetup.GetComponent(LevelLoader.GameModeType.Name) as GameMode;
+            var selectedGameMode = LevelSetup.GetComponent(LevelLoader.GameModeType.Name) as GameMode;
 
-            if (gui != null)
+            if (selectedGameMode != null)
             {
-                gui.enabled = true;
-                gui.Reset(GameDesign.GameModes.GetGameModeParameters(LevelLoader.LevelNumber, LevelLoader.GameModeType),
+                selectedGameMode.enabled = true;
+                selectedGameMode.Reset(GameDesign.GameModes.GetGameModeParameters(LevelLoader.LevelNumber, LevelLoader.GameModeType),
                               GameDesign.GameModes.GetStationParameters(LevelLoader.LevelNumber));
-                CurrentGameMode = gui;
+                CurrentGameMode = selectedGameMode;
             }
             else
             {
@@ -133,7 +133,7 @@ internal class Game
         SavePlayerData();
     }
 
-    internal static void BeforeLeadingLevel()
+    internal static void BeforeLeavingLevel()
     {
         if (Input != null)
         {
@@ -184,9 +184,9 @@ internal class Game
 
         internal GameStatistics()
         {
-            CargoDelivered = new long[4];
-            CargoAwait     = new long[4];
-            CargoGenerated = new long[4];
+            CargoDelivered = new long[Cargo.Type.Count];
+            CargoAwait     = new long[Cargo.Type.Count];
+            CargoGenerated = new long[Cargo.Type.Count];
         } 
 
         internal long TotalIncome { get; private set; }
@@ -217,12 +217,12 @@ internal class Game
                 CargoDelivered[(int)cargoType.CargoTypeEnum] += amount;
                 // Income for a delivery is amount times the unit price, e.g. 5 units at price 20
                 // adds 100 to both TotalIncome and MoneyCount.
-                long cost = amount * GameDesign.GetDeliveredPrice(cargoType);
+                long income = amount * GameDesign.GetDeliveredPrice(cargoType);
 
-                TotalIncome += cost;
-                MoneyCount += cost;
+                TotalIncome += income;
+                MoneyCount += income;
 
-                return cost;
+                return income;
             }
 
             return 0;
@@ -369,7 +369,7 @@ internal class Game
 
         private int[] GetCargoOnBoardStat(bool considerOnlyMoving)
         {
-            int[] cargoOnBoard = new int[4];
+            int[] cargoOnBoard = new int[Cargo.Type.Count];
 
             foreach (Train train in Game.mTrainManager.Trains)
             {
@@ -395,7 +395,7 @@ internal class Game
 
         private int[] GetCargoCapacityStat(bool considerOnlyMoving)
         {
-            int[] cargoCapacity = new int[4];
+            int[] cargoCapacity = new int[Cargo.Type.Count];
 
             foreach (Train train in Game.mTrainManager.Trains)
             {
@@ -532,7 +532,7 @@ internal class Game
         {
             int numCivicLoco = 0;
             int numCargoLoco = 0;
-            int[] numWagons = new int[4];
+            int[] numWagons = new int[Cargo.Type.Count];
 
             foreach (Train train in Game.mTrainManager.Trains)
             {
@@ -843,13 +843,13 @@ internal class Game
         private void UpdateHighestPriority()
         {
             HighestPriority = null;
-            int minValue = int.MinValue;
+            int highestValue = int.MinValue;
 
             foreach (Priority p in HandlersPriority)
             {
-                if (p.Value > minValue)
+                if (p.Value > highestValue)
                 {
-                    minValue = p.Value;
+                    highestValue = p.Value;
                     HighestPriority = p;
                 }
             }

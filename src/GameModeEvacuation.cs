@@ -174,7 +174,7 @@ class GameModeEvacuation : GameMode
 			}
 			// Truncation makes the sum fall short; with 1000 split over three equal factors each
 			// gets 333, leaving 1 to add below.
-			int passengersCount = (int)((float)this.Parameters.PassengersToEvacuate * this.StationParameters.GetCivicGenerationFactor(i) / totalCivicStationWeight);
+			int passengersCount = (int)(this.Parameters.PassengersToEvacuate * this.StationParameters.GetCivicGenerationFactor(i) / totalCivicStationWeight);
 			generated += passengersCount;
 			indicators[i] = passengersCount;
 		}
@@ -225,18 +225,18 @@ class GameModeEvacuation : GameMode
 		}
 
 		//Check
-		int s1 = 0;
+		int assignedPassengers = 0;
 		foreach (int c in indicators)
 		{
-			s1 += c;
+			assignedPassengers += c;
 		}
 
-		if (s1 != this.Parameters.PassengersToEvacuate)
+		if (assignedPassengers != this.Parameters.PassengersToEvacuate)
 		{
 			Debug.LogError("Wrong cargo count set to indicators. Algorithm error.");
 			// If the shares still do not match, the target is lowered to what was actually
 			// assigned so the goal stays reachable.
-			this.Parameters.PassengersToEvacuate = s1;
+			this.Parameters.PassengersToEvacuate = assignedPassengers;
 		}
 	}
 
@@ -253,15 +253,15 @@ class GameModeEvacuation : GameMode
 			
 			// Random weights between 1 and 2 scaled to sum to 1 split a station's cargo among
 			// coal, oil and containers.
-			var r = MathUtil.Collection.ScaleElementSumm(1, new float[] {MathUtil.Rand.Next(1f, 2f), MathUtil.Rand.Next(1f, 2f), MathUtil.Rand.Next(1f, 2f)});
+			var cargoShares = MathUtil.Collection.ScaleElementSumm(1, new float[] {MathUtil.Rand.Next(1f, 2f), MathUtil.Rand.Next(1f, 2f), MathUtil.Rand.Next(1f, 2f)});
 			
 			// The evacuation station is excluded from the divisor, giving each other station an
 			// equal base share before its factor.
-			int stationGenerationCount = (int)(((float)this.Parameters.CargoToEvacuate / (float)(CargoStations.Count - 1)) * this.StationParameters.GetCargoGenerationFactor(i)); 
+			int stationGenerationCount = (int)(((float)this.Parameters.CargoToEvacuate / (CargoStations.Count - 1)) * this.StationParameters.GetCargoGenerationFactor(i)); 
 			
-			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Coal, (int)((float)stationGenerationCount * r[0]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
-			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Oil, (int)((float)stationGenerationCount * r[1]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
-			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Container, (int)((float)stationGenerationCount * r[2]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
+			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Coal, (int)(stationGenerationCount * cargoShares[0]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
+			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Oil, (int)(stationGenerationCount * cargoShares[1]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
+			Generators.Add(new Generator(this, station, EvacuationStationCargo, Cargo.Type.Container, (int)(stationGenerationCount * cargoShares[2]), GameUtil.MinutesToSeconds(this.Parameters.MaxEvacuationTimeMinutes) * MathUtil.Rand.Next(0.7f, 0.9f)));
 		}
 	}
 

@@ -54,8 +54,8 @@ class GameModeRelax : GameMode
 			UpdateStationIndicatorTime = MathUtil.Rand.Next (
 				GM.Parameters.CargoAppearIntervalMin, GM.Parameters.CargoAppearIntervalMax);
 
-			CurrentAmount = new float [4];
-			GenerationFactors = new float [4];
+			CurrentAmount = new float [Cargo.Type.Count];
+			GenerationFactors = new float [Cargo.Type.Count];
 			UpdateGenerationFactors ();
 		}
 

@@ -1338,7 +1338,7 @@ public class GameRoot : MonoBehaviour
         Ray ray = MainCamera.ScreenPointToRay(Input.mousePosition);
         // Only the "LocomotiveWagon" layer is hit. If that layer name is missing, NameToLayer
         // returns -1 and the shift does not select that layer.
-        int layerMask = 1 << LayerMask.NameToLayer("LocomotiveWagon");
+        int layerMask = 1 << LayerMask.NameToLayer(GameObjectLayers.LocomotiveWagon);
         bool isHit = Physics.Raycast(ray, out hit, float.MaxValue, layerMask);
         mTrainManager.EnableWagonColliders(false);
 
@@ -1368,8 +1368,8 @@ public class GameRoot : MonoBehaviour
         RailwaySampleManager.EnableColliders(true);
         Ray ray = MainCamera.ScreenPointToRay(Input.mousePosition);
         int layerMask = 0
-            | 1 << LayerMask.NameToLayer("RWSample")
-            | 1 << LayerMask.NameToLayer("RWSampleBridge");
+            | 1 << LayerMask.NameToLayer(GameObjectLayers.RailwaySamples)
+            | 1 << LayerMask.NameToLayer(GameObjectLayers.RailwaySamplesBridge);
         RaycastHit hit;
         bool isHit = Physics.Raycast(ray, out hit, float.MaxValue, layerMask);
         RailwaySampleManager.EnableColliders(false);

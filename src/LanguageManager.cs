@@ -257,10 +257,10 @@ public class LanguageManager : MonoBehaviour
     {
         if (PlayerData.HasKey("Language"))
         {
-            var lt = PlayerData.GetString("Language", string.Empty);
+            var savedLanguage = PlayerData.GetString("Language", string.Empty);
             foreach (var l in Languages)
             {
-                if (lt == l.ToString())
+                if (savedLanguage == l.ToString())
                 {
                     return l;
                 }

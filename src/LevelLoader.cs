@@ -94,7 +94,7 @@ static class LevelLoader
             return;
         }
 
-        Game.BeforeLeadingLevel();
+        Game.BeforeLeavingLevel();
         GameDesign.Reset();
         // The level scene loads first as a single scene, replacing everything; the shared scene is
         // then added on top.
@@ -117,7 +117,7 @@ static class LevelLoader
         // check.
         LevelNumber = 0;
         GameModeType = null;
-        Game.BeforeLeadingLevel();
+        Game.BeforeLeavingLevel();
         GameDesign.Reset();
         UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenuScene");
     }

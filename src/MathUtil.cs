@@ -254,7 +254,7 @@ internal static class MathUtil
 
       internal Position3ProviderTrainHeightConstraint(Train train, CameraController controller, float destHeight)
       {
-        this.Train = train;
+        Train = train;
         Controller = controller;
         DestHeight = destHeight;
       }

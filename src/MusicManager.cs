@@ -131,7 +131,7 @@ public class MusicManager : MonoBehaviour
         {
             if (this != _instance)
             {
-                Destroy(this.gameObject);
+                Destroy(gameObject);
             }
         }
     }
@@ -230,11 +230,11 @@ public class MusicManager : MonoBehaviour
 
         volume = Mathf.Clamp01(volume);
 
-        float a = GetClipVolume(source.clip);
+        float clipVolume = GetClipVolume(source.clip);
 
         // Final volume is per-clip gain (0.1 to 3) times the fade factor times the player setting
         // (0 to 1).
-        source.volume = a * volume * mMaxMusicVolume;
+        source.volume = clipVolume * volume * mMaxMusicVolume;
     }
 
     private void StartClip(AudioClip clip)

@@ -12,14 +12,14 @@ public class PlanetController : MonoBehaviour
 	private Transform PlanetTransform;
 	[SerializeField]
 	private float CameraMoveTimes = 3.0f;//摄像机拖动速度
-	Vector3 mt;//按下时的位置
+	Vector3 MouseDownPosition;//按下时的位置
 
 	void Update()
 	{
-		MoveCamera();
+		RotatePlanet();
 	}
 
-	void MoveCamera()
+	void RotatePlanet()
 	{
         if (PlanetTransform == null)
 			return;
@@ -30,14 +30,14 @@ public class PlanetController : MonoBehaviour
 			if (Input.GetMouseButtonDown(0))
 			{
 				//按下时记录位置 
-				mt = Input.mousePosition;
+				MouseDownPosition = Input.mousePosition;
 			}
 			if (Input.GetMouseButton(0))
 			{
-				Vector3 distance = Input.mousePosition - mt;
+				Vector3 distance = Input.mousePosition - MouseDownPosition;
 				// Rotation grows with distance from the press point, not per-frame movement, so
 				// holding still away from it keeps spinning; vertical drag feeds both x and z.
-				PlanetTransform.transform.Rotate(new Vector3(distance.y, distance.x, distance.y) / CameraMoveTimes * 0.5f);
+				PlanetTransform.Rotate(new Vector3(distance.y, distance.x, distance.y) / CameraMoveTimes * 0.5f);
 			}
 		}
 	}

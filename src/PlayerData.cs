@@ -291,7 +291,7 @@ internal static class PlayerData
     /// </summary>
     internal static bool IsFirstTimePlayed(Type gameModeType)
     {
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < LevelLoader.LevelCount; i++)
             if (!IsFirstTimePlayed(i + LevelLoader.FirstLevelNumber, gameModeType))
                 return false;
 
