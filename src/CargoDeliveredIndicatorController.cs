@@ -83,10 +83,10 @@ public class CargoDeliveredIndicatorController : MonoBehaviour
         // The material property returns a per-instance copy, so changing its colour does not
         // affect other indicators.
         IconMaterial = Icon.GetComponent<Renderer>().material;
-        IconMaterial.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+        IconMaterial.color = GameUtil.ColorTransparent;
 
         TextMaterial = Text.GetComponent<Renderer>().material; 
-        TextMaterial.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+        TextMaterial.color = GameUtil.ColorTransparent;
     }
 
     void Update()

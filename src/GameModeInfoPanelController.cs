@@ -121,7 +121,7 @@ public class GameModeInfoPanelController : MonoBehaviour {
     }
 
     internal void SetGameMode(Type gameModeType) {
-        this.GameModeType = gameModeType;
+        GameModeType = gameModeType;
         // Remembers whether the player still wants this panel for the mode; the panel itself
         // resets NeedShow when it starts or is enabled.
         NeedShow = PlayerData.GetNeedShowGameModeInfo(GameModeType);

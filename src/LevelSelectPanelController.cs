@@ -7,6 +7,6 @@ public class LevelSelectPanelController : MonoBehaviour {
     void Start() {
         // Restores the scroll position saved when the main menu was last disabled; 1 is used on
         // first start.
-        this.LevelSelectScrollBar.value = MainMenuController.LevelSelectScrollPosition;
+        LevelSelectScrollBar.value = MainMenuController.LevelSelectScrollPosition;
     }
 }

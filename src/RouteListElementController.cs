@@ -27,7 +27,7 @@ public class RouteListElementController : MonoBehaviour, IPointerEnterHandler, I
 
     internal void SetRoute(Route route)
     {
-        this.Route = route;
+        Route = route;
     }
 
     internal void UpdateView()

@@ -63,13 +63,13 @@ public class RouteListPanelController : MonoBehaviour
             if (!RouteControllerDictionary.ContainsKey(route))
             {
                 var newRouteListElementGO = Instantiate(RouteListElementInstance, RouteListViewContent.transform);
-                var routeListContol = newRouteListElementGO.GetComponent<RouteListElementController>();
-                routeListContol.SetRoute(route);
+                var routeController = newRouteListElementGO.GetComponent<RouteListElementController>();
+                routeController.SetRoute(route);
 
                 // Disable only after component set
-                routeListContol.gameObject.SetActive(false);
+                routeController.gameObject.SetActive(false);
 
-                RouteControllerDictionary.Add(route, routeListContol);
+                RouteControllerDictionary.Add(route, routeController);
             }
         }
 

@@ -39,18 +39,18 @@ public class StationListController : MonoBehaviour
         foreach (var station in civicStations)
         {
             var stationObj = Instantiate(CivicStationListElementInstance, StationListContent.transform);
-            var stationListController = stationObj.GetComponent<StationListElementController>();
-            stationListController.Station = station;
-            StationControllerDictionary.Add(station, stationListController);
-            stationListController.gameObject.SetActive(station.Enabled);
+            var stationController = stationObj.GetComponent<StationListElementController>();
+            stationController.Station = station;
+            StationControllerDictionary.Add(station, stationController);
+            stationController.gameObject.SetActive(station.Enabled);
         }
         foreach (var station in cargoStations)
         {
             var stationObj = Instantiate(CargoStationListElementInstance, StationListContent.transform);
-            var stationListController = stationObj.GetComponent<StationListElementController>();
-            stationListController.Station = station;
-            StationControllerDictionary.Add(station, stationListController);
-            stationListController.gameObject.SetActive(station.Enabled);
+            var stationController = stationObj.GetComponent<StationListElementController>();
+            stationController.Station = station;
+            StationControllerDictionary.Add(station, stationController);
+            stationController.gameObject.SetActive(station.Enabled);
         }
         NoStationsLabel.gameObject.SetActive(false);
         NoStationsLabel.SetKey(TextMessages.Other.NoStationsMatchFilter.Key);

@@ -130,8 +130,7 @@ public class StationListElementController : MonoBehaviour, IPointerEnterHandler,
         int i = 0;
         foreach (var route in routes)
         {
-            var controller = StationRoutePreviewControllers[i];
-            controller.SetRoute(route);
+            StationRoutePreviewControllers[i].SetRoute(route);
             ++i;
         }
 

@@ -71,9 +71,9 @@ public class TrainStatisticsPanelController : MonoBehaviour, IPointerDownHandler
 
 			// Following resumes only when reopening on the same train with the toggle still on;
 			// otherwise the toggle is cleared without firing its callback.
-			if(this.CurrentTrain == Game.mTrainManager.SelectedTrain && this.FollowToggle.isOn)
+			if(CurrentTrain == Game.mTrainManager.SelectedTrain && FollowToggle.isOn)
 			{
-				this.StartFollowTrain();
+				StartFollowTrain();
 				return;
 			}
 		}
@@ -106,21 +106,21 @@ public class TrainStatisticsPanelController : MonoBehaviour, IPointerDownHandler
 
 		if (Game.mTrainManager.SelectedTrain == null)
 		{
-			this.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			// A time of at least 0.15 makes the next selected train refresh on its first frame.
-			this.CurrentTime = 10f;
-			this.CurrentTrain = null;
+			CurrentTime = 10f;
+			CurrentTrain = null;
 			return;
 		}
 
-		this.CurrentTime += Time.deltaTime;
+		CurrentTime += Time.deltaTime;
 		// A change of selection forces an immediate refresh, so the panel never shows the previous
 		// train's figures until the timer expires.
-		if (this.CurrentTime >= 0.15f || this.CurrentTrain != Game.mTrainManager.SelectedTrain)
+		if (CurrentTime >= 0.15f || CurrentTrain != Game.mTrainManager.SelectedTrain)
 		{
-			this.CurrentTrain = Game.mTrainManager.SelectedTrain;
-			this.CurrentTime = 0;
-			this.UpdateStatisticsDisplay();
+			CurrentTrain = Game.mTrainManager.SelectedTrain;
+			CurrentTime = 0;
+			UpdateStatisticsDisplay();
 		}
 	}
 
@@ -251,7 +251,7 @@ public class TrainStatisticsPanelController : MonoBehaviour, IPointerDownHandler
 	private void SelectedTrainChangeHandler(Train oldSelected, Train newSelected)
 	{
 		// Following is dropped only if this panel was showing the train that lost selection.
-		if(this.CurrentTrain == oldSelected)
+		if(CurrentTrain == oldSelected)
 		{
 			GameUtil.UI.SetToggleValueSilent(FollowToggle, false);
 			StopFollowTrian();
@@ -259,8 +259,8 @@ public class TrainStatisticsPanelController : MonoBehaviour, IPointerDownHandler
 
 		if(newSelected == null)
 		{
-			this.CurrentTrain = null;
-			this.gameObject.SetActive(false);
+			CurrentTrain = null;
+			gameObject.SetActive(false);
 		}
 
 		if(oldSelected != newSelected)
@@ -298,7 +298,7 @@ public class TrainStatisticsPanelController : MonoBehaviour, IPointerDownHandler
 	{
 		// Clears the toggle when the camera switches away from the selected train, such as after a
 		// user pan.
-		if(this.gameObject.activeSelf == true && this.FollowToggle.isOn == true && Game.mGameRoot.CameraController.FollowedTrain != Game.mTrainManager.SelectedTrain)
+		if(gameObject.activeSelf && FollowToggle.isOn && Game.mGameRoot.CameraController.FollowedTrain != Game.mTrainManager.SelectedTrain)
 		{
 			GameUtil.UI.SetToggleValueSilent(FollowToggle, false);
 		}

@@ -106,8 +106,7 @@ public class TutorialPanelController : MonoBehaviour {
                 && null != Slide.LocalizedVideoClip
                 && null != Slide.LocalizedVideoClip.GetVideoClip()
             ) {
-                VideoClip Clip = Slide.LocalizedVideoClip.GetVideoClip();
-                VideoPlayer.clip = Clip;
+                VideoPlayer.clip = Slide.LocalizedVideoClip.GetVideoClip();
                 SlideImage.material = VideoMaterial;
                 // The sprite is cleared so the video material draws alone on the image.
                 SlideImage.sprite = null;

@@ -10,15 +10,15 @@ public class TutorialSlideNumberButtonController : MonoBehaviour {
 
     internal TutorialPanelController TutorialPanelController;
 
-    private int _SlideNumber = -1;
+    private int _SlideIndex = -1;
     internal int SlideIndex {
         get {
-            return _SlideNumber;
+            return _SlideIndex;
         }
         set {
-            _SlideNumber = value;
+            _SlideIndex = value;
             // Shown one-based, so index 0 is labelled 1.
-            SlideNumberText.text = (_SlideNumber + 1).ToString();
+            SlideNumberText.text = (_SlideIndex + 1).ToString();
         }
     }
 

@@ -28,7 +28,7 @@ public class UIHighlightAlphaBlinkController : UIHighlight, IPointerEnterHandler
 
 	private void Start()
 	{
-		Image.color = new Color(1, 1, 1, 0);
+		Image.color = GameUtil.ColorTransparent;
 	}
 
 	private void Update()
