@@ -25,7 +25,7 @@ class BuildRailwayEditModeHandler : EditModeHandler
         base.Activate();
         CursorMarker.SetActive(true);
         // Parks the cursor far below the map until the first mouse move places it.
-        CursorMarker.transform.position = new Vector3(0, -10000f, 0);
+        CursorMarker.transform.position = GameUtil.InvalidPosition3;
         Started = false;
         Game.mGameRoot.ShowInGameMessages(true);
         Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.BuildRailway.Get(), TextMessages.EditMode.BuildRailway_M1);
@@ -65,7 +65,7 @@ class BuildRailwayEditModeHandler : EditModeHandler
         FinishMarker.SetActive(false);
         mRailwayNetwork.ClearNewPath();
         CursorMarker.SetActive(true);
-        CursorMarker.transform.position = new Vector3(0, -10000f, 0);
+        CursorMarker.transform.position = GameUtil.InvalidPosition3;
         Started = false;
         Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.BuildRailway.Get(), TextMessages.EditMode.BuildRailway_M1);
     }

@@ -33,7 +33,7 @@ class DeleteRailwayEditModeHandler : EditModeHandler
         CursorMarker.SetActive(true);
         // Parks the marker far below the scene so it stays hidden until the first mouse move
         // places it.
-        CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+        CursorMarker.transform.position = GameUtil.InvalidPosition3;
         Game.mGameRoot.ShowInGameMessages(true);
         Game.mGameRoot.SetInGameMessage( TextMessages.EditMode.DeleteRailway.Get(),
                                         TextMessages.EditMode.DeleteRailway_M1);
@@ -66,7 +66,7 @@ class DeleteRailwayEditModeHandler : EditModeHandler
             {
                 ActiveHandler = null;
                 CursorMarker.SetActive(true);
-                CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+                CursorMarker.transform.position = GameUtil.InvalidPosition3;
                 Game.mGameRoot.SetInGameMessage( TextMessages.EditMode.DeleteRailway.Get(),
                                                 TextMessages.EditMode.DeleteRailway_M1);
             }
@@ -117,7 +117,7 @@ class DeleteRailwayEditModeHandler : EditModeHandler
             ActiveHandler.Deactivate();
             ActiveHandler = null;
             CursorMarker.SetActive(true);
-            CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+            CursorMarker.transform.position = GameUtil.InvalidPosition3;
             Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.DeleteRailway.Get(), TextMessages.EditMode.DeleteRailway_M1);
         }
     }
@@ -135,7 +135,7 @@ class DeleteRailwayEditModeHandler : EditModeHandler
                 ActiveHandler.Deactivate();
                 ActiveHandler = null;
                 CursorMarker.SetActive(true);
-                CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+                CursorMarker.transform.position = GameUtil.InvalidPosition3;
                 Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.DeleteRailway.Get(),
                                                 TextMessages.EditMode.DeleteRailway_M1);
             }
@@ -207,7 +207,7 @@ class DeleteRailwayEditModeHandler : EditModeHandler
             base.Activate();
 
             CursorMarker.SetActive(true);
-            CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+            CursorMarker.transform.position = GameUtil.InvalidPosition3;
             Game.mGameRoot.ShowInGameMessages(true);
             Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.DeleteRailwayInArea.Get(),
                                             TextMessages.EditMode.DeleteRailwayInArea_M1);
@@ -611,14 +611,14 @@ class DeleteRailwayEditModeHandler : EditModeHandler
             {
                 for (int j = coord.y - areaSize; j < coord.y + areaSize; j++)
                 {
-                    PathGrid.Point cubePoint = mGameRoot.mRailwayNetwork.mPathGrid.GetPointOrNull(i, j);
-                    if (cubePoint != null && cubePoint.HasNeighbours())
+                    PathGrid.Point gridPoint = mGameRoot.mRailwayNetwork.mPathGrid.GetPointOrNull(i, j);
+                    if (gridPoint != null && gridPoint.HasNeighbours())
                     {
-                        foreach(PathGrid.Point.Neighbour neighbour in cubePoint.Neighbours)
+                        foreach(PathGrid.Point.Neighbour neighbour in gridPoint.Neighbours)
                         {
                             if (neighbour.sample == sample)
                             {
-                                return Tuple.New(cubePoint, neighbour.point);
+                                return Tuple.New(gridPoint, neighbour.point);
                             }
                         }
                     }

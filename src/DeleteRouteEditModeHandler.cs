@@ -28,7 +28,7 @@ class DeleteRouteEditModeHandler : EditModeHandler
         base.Activate();
 
         CursorMarker.SetActive(true);
-        CursorMarker.transform.position = new Vector3(0, -10000, 0.0f);
+        CursorMarker.transform.position = GameUtil.InvalidPosition3;
         Game.mGameRoot.ShowInGameMessages(true);
         Game.mGameRoot.SetInGameMessage(TextMessages.EditMode.DeleteRoutes.Get(), 
                                         TextMessages.EditMode.DeleteRoutes_M1);

@@ -169,7 +169,7 @@ internal abstract class IRoute
         internal RouteStatistics(IRoute route)
         {
             this.Route = route;
-            this.CargoDelivered = new long[4];
+            this.CargoDelivered = new long[Cargo.Type.Count];
         }
 
         internal int TrainCount { get; private set; }

@@ -1082,7 +1082,7 @@ class PathGrid {
             return true;
         }
 
-        private void InitRouteDate() {
+        private void InitRouteData() {
             if(HasRouteData()) {
                 return;
             }
@@ -1111,7 +1111,7 @@ class PathGrid {
                 return;
             }
 
-            InitRouteDate();
+            InitRouteData();
             RouteNextPoint.Add(nextPoint);
             Routes.Add(route);
         }

@@ -442,7 +442,7 @@ internal class Route : IRoute
     private void BuildSpline()
     {
         Spline = new CatmullRomPolyLine();
-        List<int> doublePoints = new List<int>();
+        List<int> gridPointIndices = new List<int>();
 
         for (int i = 0; i != mPoints.Count; ++i)
         {
@@ -454,7 +454,7 @@ internal class Route : IRoute
                 // Records the spline index of each grid point, so that Build can return the
                 // distance of each grid point. The last grid point gets no index and no point of
                 // its own, so the loop closes back onto the first point.
-                doublePoints.Add(Spline.GetBaseSplineNumPoints());
+                gridPointIndices.Add(Spline.GetBaseSplineNumPoints());
                 Spline.AddPoint(currPos);
             }
             else if (i == mPoints.Count - 1)
@@ -482,12 +482,12 @@ internal class Route : IRoute
                     }
                 }
 
-                doublePoints.Add(Spline.GetBaseSplineNumPoints());
+                gridPointIndices.Add(Spline.GetBaseSplineNumPoints());
                 Spline.AddPoint(currPos);
             }
         }
 
-        Spline.Build(1, doublePoints, out mPointDistances);
+        Spline.Build(1, gridPointIndices, out mPointDistances);
     }
 
     private void FillStationPoints()
@@ -685,8 +685,8 @@ internal class Route : IRoute
         for (int i = 0; i != numSteps; ++i)
         {
             float pos = step * i;
-            Vector2 spherePos = Spline.GetPosition(pos);
-            lineRenderer.SetPosition(i, new Vector3(spherePos.x, 0.45f, spherePos.y));
+            Vector2 splinePos = Spline.GetPosition(pos);
+            lineRenderer.SetPosition(i, new Vector3(splinePos.x, 0.45f, splinePos.y));
         }
     }
 }

@@ -70,7 +70,7 @@ class RouteBuilder
                 mNewRoute.RemoveDataFromPoints();
                 mNewRoute.AddRoute(mNewRoutePart);
                 mNewRoute.WriteDataToPoints();
-                mNewRoute.UpdateView((Route)null, false);
+                mNewRoute.UpdateView(null, false);
 
                 // The route counts as finished only when it closes on itself, that is, when the
                 // first and last points coincide.
