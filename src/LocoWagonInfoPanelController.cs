@@ -85,8 +85,8 @@ public class LocoWagonInfoPanelController : MonoBehaviour
         CanBeRotatedIndicator.SetKey(WPD.CanBeRotated ? TextMessages.Trains.CanBeRotated.Key : TextMessages.Trains.CanNotBeRotated.Key);
         // Shown price is the base price scaled by the instance's factor and rounded. For example,
         // 1000 × 1.15 shows 1150.
-        int PriceFactor = Mathf.RoundToInt(TrainManager.GetPriceFactorForInstance(WagonInstance) * WPD.Price);
-        PriceText.text = PriceFactor.ToString();
+        int price = Mathf.RoundToInt(TrainManager.GetPriceFactorForInstance(WagonInstance) * WPD.Price);
+        PriceText.text = price.ToString();
         MaxSpeedText.text = WPD.MaxSpeed.ToString();
         if (WPD.CargoType == Cargo.Type.TypeEnum.None)
         {

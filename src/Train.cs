@@ -355,7 +355,7 @@ internal class Train
     }
 
     /// <summary>
-    /// The 1 here is the gap between wagons. Example: lengths 12 and 15 give the second wagon an
+    /// mWagonOffset is the gap between wagons, 1. Example: lengths 12 and 15 give the second wagon an
     /// offset of 13.
     /// </summary>
     internal float GetWagonOffset(Wagon w)
@@ -368,7 +368,7 @@ internal class Train
             {
                 return offset;
             }
-            offset += wagon.mLength + 1;
+            offset += wagon.mLength + mWagonOffset;
         }
 
         return offset;
@@ -424,7 +424,7 @@ internal class Train
         {
             if (wagonDistance > 0)
             {
-                wagonDistance += 1;
+                wagonDistance += mWagonOffset;
             }
             wagonDistance += wagon.mLength;
             if (wagonOffset < wagonDistance)
@@ -514,7 +514,7 @@ internal class Train
         {
             if (mTrainLength > 0)
             {
-                mTrainLength += 1;
+                mTrainLength += mWagonOffset;
             }
             mTrainLength += wagon.mLength;
 
@@ -522,7 +522,7 @@ internal class Train
             {
                 if (mWagonLength > 0)
                 {
-                    mWagonLength += 1;
+                    mWagonLength += mWagonOffset;
                 }
                 mWagonLength += wagon.mLength;
             }
@@ -1591,9 +1591,9 @@ internal class Train
         {
             NumStationsOnRoute = 0;
             TotalIncome = 0;
-            CargoDelivered = new long[4];
-            CurrentCargoAmount = new long[4];
-            CargoCapacity = new long[4];
+            CargoDelivered = new long[Cargo.Type.Count];
+            CurrentCargoAmount = new long[Cargo.Type.Count];
+            CargoCapacity = new long[Cargo.Type.Count];
             TimeOnRoute = 0;
             CurrentMaxSpeed = 0;
             MaxSpeed = 0;
@@ -1675,7 +1675,7 @@ internal class Train
 
         internal void ResetCurrentCagoAmount()
         {
-            CurrentCargoAmount = new long[4];
+            CurrentCargoAmount = new long[Cargo.Type.Count];
         }
 
         internal long GetCargoCapacity(Cargo.Type cargoType)
@@ -1697,7 +1697,7 @@ internal class Train
 
         internal void ResetCargoCapacity()
         {
-            CargoCapacity = new long[4];
+            CargoCapacity = new long[Cargo.Type.Count];
         }
 
         internal void SetWeightParameters(int locomotiveMaxPoolWeight, int wagonTotalWeight)
@@ -2058,12 +2058,12 @@ internal class Train
                     var nextStation = s.GetNextStation(mTrain.mNearestStation, loadCargo.DestStation);
                     if (nextStation != null && mTrain.mRoute.HasStation(nextStation))
                     {
-                        var result2 = w.CargoContainer.MoveCargo(loadCargo, freeSpace);
-                        if (result2 > 0)
+                        var movedCount = w.CargoContainer.MoveCargo(loadCargo, freeSpace);
+                        if (movedCount > 0)
                         {
-                            freeSpace -= result2;
-                            cargoCount += result2;
-                            Game.Statistics.RemoveCargoAwait(loadCargo.CargoType, result2);
+                            freeSpace -= movedCount;
+                            cargoCount += movedCount;
+                            Game.Statistics.RemoveCargoAwait(loadCargo.CargoType, movedCount);
 
                             if (freeSpace == 0)
                             {

@@ -155,13 +155,13 @@ class TrainEditorEditModeHandler : EditModeHandler
                         // When a train is near the cursor, only routes carrying a train are
                         // considered, so a wagon snaps to an existing train before an empty track;
                         // otherwise any nearby route is used.
-                        HashSet<Route> routesWithoutTrain = routesWithTrain.Count > 0 ? routesWithTrain : mRailwayNetwork.mPathGrid.CollectRoutesNearCoord(mGameRoot.GetMarker2DPosition(position));
-                        if (routesWithoutTrain.Count > 0)
+                        HashSet<Route> routesNearCursor = routesWithTrain.Count > 0 ? routesWithTrain : mRailwayNetwork.mPathGrid.CollectRoutesNearCoord(mGameRoot.GetMarker2DPosition(position));
+                        if (routesNearCursor.Count > 0)
                         {
                               List<Route> closestRoutes;
                               List<float> routeDistances;
                               List<Vector3> locations;
-                              if (Route.GetNearestRoutes(routesWithoutTrain, position, 10f,
+                              if (Route.GetNearestRoutes(routesNearCursor, position, 10f,
                                     out closestRoutes, out routeDistances, out locations) > 0)
                               {
                                     if (closestRoutes.Count == 1)
@@ -650,20 +650,20 @@ class TrainEditorEditModeHandler : EditModeHandler
 
             internal protected void MoveTrainToCursor()
             {
-                  Vector3 oc;
-                  if (mGameRoot.GetCursorPosition(out oc))
+                  Vector3 position;
+                  if (mGameRoot.GetCursorPosition(out position))
                   {
-                        HashSet<Route> routes = mRailwayNetwork.mPathGrid.CollectRoutesNearCoord(mGameRoot.GetMarker2DPosition(oc));
+                        HashSet<Route> routes = mRailwayNetwork.mPathGrid.CollectRoutesNearCoord(mGameRoot.GetMarker2DPosition(position));
 
                         // The temporary route is offset by half the train length so the train's
                         // middle follows the cursor while it is not on real track.
-                        mTempRoute.SetOrigin(new Vector2(oc.x + mTrainPosition, oc.z));
+                        mTempRoute.SetOrigin(new Vector2(position.x + mTrainPosition, position.z));
                         if (routes.Count > 0)
                         {
                               List<Route> closestRoutes;
                               List<float> routeDistances;
                               List<Vector3> locations;
-                              if (Route.GetNearestRoutes(routes, oc, 10f,
+                              if (Route.GetNearestRoutes(routes, position, 10f,
                                     out closestRoutes, out routeDistances, out locations) > 0)
                               {
                                     if (closestRoutes.Count == 1)
@@ -1032,7 +1032,7 @@ class TrainEditorEditModeHandler : EditModeHandler
       const string CHANGE_WAGON_COLOR_MODE = "ChangeWagonColor";
       const string NONE_MODE = "None";
 
-      EditModeHandler mDefaultEditModeHandler = null;
+      EditModeHandler mCurrentEditModeHandler = null;
       Dictionary<string, EditModeHandler> mEditModes = new Dictionary<string, EditModeHandler>();
 
       TrainManager mTrainManager;
@@ -1082,10 +1082,10 @@ class TrainEditorEditModeHandler : EditModeHandler
       internal override void Deactivate()
       {
             base.Deactivate();
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.Deactivate();
-                  mDefaultEditModeHandler = null;
+                  mCurrentEditModeHandler.Deactivate();
+                  mCurrentEditModeHandler = null;
             }
             mTrainEditorPanel.SetActive(false);
             mLocoWagonInfoPanel.SetActive(false);
@@ -1102,10 +1102,10 @@ class TrainEditorEditModeHandler : EditModeHandler
       /// </summary>
       internal override void HandleEscape()
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.HandleEscape();
-                  if (!mDefaultEditModeHandler.IsActive())
+                  mCurrentEditModeHandler.HandleEscape();
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         ChangeEditMode(NONE_MODE);
                   }
@@ -1118,10 +1118,10 @@ class TrainEditorEditModeHandler : EditModeHandler
 
       internal override void HandleMouseDown()
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.HandleMouseDown();
-                  if (!mDefaultEditModeHandler.IsActive())
+                  mCurrentEditModeHandler.HandleMouseDown();
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         ChangeEditMode(NONE_MODE);
                   }
@@ -1133,10 +1133,10 @@ class TrainEditorEditModeHandler : EditModeHandler
       }
       internal override void HandleMouseMove()
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.HandleMouseMove();
-                  if (!mDefaultEditModeHandler.IsActive())
+                  mCurrentEditModeHandler.HandleMouseMove();
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         ChangeEditMode(NONE_MODE);
                   }
@@ -1148,10 +1148,10 @@ class TrainEditorEditModeHandler : EditModeHandler
       }
       internal override void HandleMouseUp()
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.HandleMouseUp();
-                  if (!mDefaultEditModeHandler.IsActive())
+                  mCurrentEditModeHandler.HandleMouseUp();
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         ChangeEditMode(NONE_MODE);
                   }
@@ -1163,10 +1163,10 @@ class TrainEditorEditModeHandler : EditModeHandler
       }
       internal override void HandleRightMouseClick()
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.HandleRightMouseClick();
-                  if (!mDefaultEditModeHandler.IsActive())
+                  mCurrentEditModeHandler.HandleRightMouseClick();
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         ChangeEditMode(NONE_MODE);
                   }
@@ -1250,25 +1250,25 @@ class TrainEditorEditModeHandler : EditModeHandler
       /// </summary>
       private void ChangeEditMode(string modeName)
       {
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.Deactivate();
-                  mDefaultEditModeHandler = null;
+                  mCurrentEditModeHandler.Deactivate();
+                  mCurrentEditModeHandler = null;
             }
             if (mEditModes.ContainsKey(modeName))
             {
-                  mDefaultEditModeHandler = mEditModes[modeName];
+                  mCurrentEditModeHandler = mEditModes[modeName];
             }
             else
             {
                   Debug.Log("No mode with name '" + modeName + "'");
             }
-            if (mDefaultEditModeHandler != null)
+            if (mCurrentEditModeHandler != null)
             {
-                  mDefaultEditModeHandler.Activate();
+                  mCurrentEditModeHandler.Activate();
                   // The call for none cannot recurse further, because none maps to null and
                   // nothing is activated.
-                  if (!mDefaultEditModeHandler.IsActive())
+                  if (!mCurrentEditModeHandler.IsActive())
                   {
                         Debug.LogError("Failed to activate TrainEditor edit mode '" + modeName + "' switching to mode 'none'");
                         ChangeEditMode(NONE_MODE);
@@ -1344,7 +1344,7 @@ class TrainEditorEditModeHandler : EditModeHandler
       /// </summary>
       internal void HandleRotateWagon()
       {
-            if (mDefaultEditModeHandler == null)
+            if (mCurrentEditModeHandler == null)
             {
                   ChangeEditMode(ROTATE_WAGON_MODE);
             }
@@ -1356,7 +1356,7 @@ class TrainEditorEditModeHandler : EditModeHandler
 
       internal void HandleChangeWagonColor()
       {
-            if (mDefaultEditModeHandler == null)
+            if (mCurrentEditModeHandler == null)
             {
                   ChangeEditMode(CHANGE_WAGON_COLOR_MODE);
             }

@@ -575,7 +575,7 @@ class TrainManager : MonoBehaviour
         // 1000 with factors 1.2 and 0.5 gives 600.
         return Mathf.RoundToInt(
             wagonInstance.GetComponent<WagonPrefabData>().Price * 
-            this.GetPriceFactorForInstance(wagonInstance) * 
+            GetPriceFactorForInstance(wagonInstance) * 
             GameDesign.LocoWagonSellPriceFactor.Value);
     }
 
@@ -941,7 +941,7 @@ class TrainManager : MonoBehaviour
                     int cargoCount = wagon.CargoContainer.GetCargoCount(destStation);
                     // The prefab index is the count minus one, so only 1 to 4 units per
                     // destination get an object.
-                    if (cargoCount <= 0 || cargoCount > this.ContainerCargoInstances.Length)
+                    if (cargoCount <= 0 || cargoCount > ContainerCargoInstances.Length)
                     {
                         continue;
                     }
@@ -1169,7 +1169,7 @@ class TrainManager : MonoBehaviour
         for(int childIndex = 0; childIndex < wagon.mObject.transform.childCount; ++childIndex)
         {
             GameObject childObject = wagon.mObject.transform.GetChild(childIndex).gameObject;
-            if(childObject.tag == "Cargo")
+            if(childObject.tag == Cargo.GAME_OBJECT_TAG)
             {
                 objectsToDestroy.Add(childObject);
             }
